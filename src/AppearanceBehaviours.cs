@@ -1,5 +1,5 @@
 /*
- * Registers appearance behaviours that restyle cards: a custom cardback, a yellow or boosted lime
+ * Registers appearance behaviours that restyle cards: a yellow or boosted lime
  * glow, a disguise shown outside play, and a purple-to-green glow that cycles over time. Each
  * static Init stores the Id returned by CardAppearanceBehaviourManager.Add in a static field,
  * which card definitions then list, so Init must run before those cards are built. ApplyAppearance
@@ -18,25 +18,6 @@ using Object = UnityEngine.Object;
 
 namespace FTN;
 
-// The Firedrake wears a cardback of its own.
-public class FiredrakeAppearance : CardAppearanceBehaviour {
-	/// <summary>
-	/// Stays at its default value until Init runs.
-	/// </summary>
-	public static Appearance appearance;
-	private static Texture2D texture;
-
-	public static void Init() {
-		appearance = CardAppearanceBehaviourManager.Add("FTN", "FiredrakeAppearance", typeof(FiredrakeAppearance)).Id;
-	}
-
-	public override void ApplyAppearance() {
-		// Loaded on the first apply and then kept in a static field, so every Firedrake card
-		// shares one texture.
-		if (texture == null) texture = Embedded.Texture("FiredrakeCardback.png");
-		Card.RenderInfo.baseTextureOverride = texture;
-	}
-}
 
 // Makes the portrait's emission glow yellow.
 public class YellowEmission : CardAppearanceBehaviour {

@@ -15,7 +15,7 @@ namespace FTN
     {
         private const string Sigilarium = "nevernamed.inscryption.sigils";
 
-        internal static CardInfo New(string name, string displayedName, int attack, int health, string description)
+        internal static CardInfo New(string name, string displayedName, int attack, int health, string description = null)
         {
             // Every card made here gets "FTN" as its mod prefix and the Nature temple.
             CardInfo newCard = CardManager.New("FTN", name, displayedName, attack, health, description);

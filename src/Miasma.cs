@@ -24,7 +24,7 @@ internal static class Miasma
 		cardInfo.AddAbilities(Smother.ability);
 		// IgnoreSmother is paired by name with the Smother sigil added just above. Edit or remove
 		// the two together so neither is left without the other.
-		cardInfo.AddSpecialAbilities(IgnoreSmother.ability);
+		cardInfo.AddSpecialAbilities(IgnoreSmother.ability, MiasmaBehaviour.ability);
 		//Sets the appearance of the card, and their default class
 		cardInfo.AddAppearances(CardAppearanceBehaviour.Appearance.RareCardBackground);
 		//Optional extra card properties you can add to the card follow, CardExtentsion contains a list of everything that can be added.
