@@ -14,6 +14,12 @@ using UnityEngine;
 
 namespace FTN
 {
+    internal static class BoneLordDebt
+    {
+        // The card last sacrificed at the removal altar, until its boon step is done.
+        internal static CardInfo PendingSacrifice;
+    }
+
     // The card sacrificed at the card removal altar is remembered. Sacrificing Old Debt there
     // grants Buer in place of the boon.
     [HarmonyPatch(typeof(CardRemoveSequencer), "OnSelectionEnded")]

@@ -27,6 +27,17 @@ namespace FTN
             get { return SecretBattle.Is(FriendName); }
         }
 
+        // Set once the Friend has dropped into the friend battle.
+        internal static bool friendArrived;
+        // The opponent's renderers hidden for the friend battle.
+        internal static readonly List<Renderer> hiddenLeshy = new List<Renderer>();
+
+        // An intro that does nothing.
+        internal static IEnumerator Nothing()
+        {
+            yield break;
+        }
+
         internal static bool CanFindEgg
         {
             get { return FTNConfig.EnableFriend.Value && !SecretBattle.DeckHas(EggName) && !SecretBattle.DeckHas(FriendName); }

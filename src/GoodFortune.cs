@@ -332,7 +332,7 @@ namespace FTN
                     // The min and max already pushed for Random.Range stay on the stack as Range's
                     // first two arguments, followed by the iterator object.
                     yield return new CodeInstruction(OpCodes.Ldarg_0).MoveLabelsFrom(instruction);
-                    yield return CodeInstruction.Call(typeof(GoodFortune), nameof(Range));
+                    yield return CodeInstruction.Call(typeof(GoodFortune), nameof(GoodFortune.Range));
                 }
                 else
                 {
@@ -361,7 +361,7 @@ namespace FTN
                     // seed, and local slot 3 of the iterator's MoveNext is passed as the safe
                     // mark.
                     yield return new CodeInstruction(OpCodes.Ldloc_3).MoveLabelsFrom(instruction);
-                    yield return CodeInstruction.Call(typeof(GoodFortune), nameof(CampfireRoll));
+                    yield return CodeInstruction.Call(typeof(GoodFortune), nameof(GoodFortune.CampfireRoll));
                 }
                 else
                 {

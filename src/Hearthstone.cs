@@ -1,5 +1,5 @@
 /*
- * Harmony patches on Opponent that run only while the shared FriendSecret.friendBattle flag is set
+ * Harmony patches on Opponent that run only while the shared FriendSecret.FriendBattle flag is set
  * and leave the game unchanged otherwise. The intro prefix hides the usual opponent, the queue
  * postfix places FTN_Friend once using FriendSecret.friendArrived, and the surrender postfix
  * blocks surrender.
@@ -28,7 +28,7 @@ namespace FTN
         static bool Prefix(ref IEnumerator __result)
         {
             // With the flag off, returning true lets the original intro run unchanged.
-            if (!FriendSecret.friendBattle)
+            if (!FriendSecret.FriendBattle)
                 return true;
 
             foreach (var renderer in OpponentAnimationController.Instance.GetComponentsInChildren<Renderer>())
@@ -57,7 +57,7 @@ namespace FTN
             // Running the original queue routine first means the friend appears only after the new
             // cards are queued.
             yield return __result;
-            if (!FriendSecret.friendBattle || FriendSecret.friendArrived)
+            if (!FriendSecret.FriendBattle || FriendSecret.friendArrived)
                 yield break;
             // Set before the slot check, so later calls skip this even when no slot was free.
             FriendSecret.friendArrived = true;
@@ -88,7 +88,7 @@ namespace FTN
         static void Postfix(ref bool __result)
         {
             // Overrides whatever the original returned, but only while the friend battle is on.
-            if (FriendSecret.friendBattle)
+            if (FriendSecret.FriendBattle)
                 __result = false;
         }
     }

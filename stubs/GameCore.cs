@@ -105,6 +105,14 @@ namespace DiskCardGame
         public bool opponentUsable, canStack, activated, passive;
         public List<AbilityMetaCategory> metaCategories = new List<AbilityMetaCategory>();
     }
+    public partial class StatIconInfo : ScriptableObject
+    {
+        public SpecialStatIcon iconType;
+        public string rulebookName, rulebookDescription;
+        public bool appliesToAttack, appliesToHealth;
+        public Texture iconGraphic;
+        public List<AbilityMetaCategory> metaCategories = new List<AbilityMetaCategory>();
+    }
     public class ScriptableObject : UnityEngine.Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject, new() => new T();
@@ -128,7 +136,7 @@ namespace DiskCardGame
         public List<SpecialTriggeredAbility> specialAbilities = new List<SpecialTriggeredAbility>();
         public string singletonId, nameReplacement;
         public BountyHunterInfo bountyHunterInfo;
-        public bool fromDuplicateMerge, fromCardMerge, fromTotem, nonCopyable, sideDeckMod;
+        public bool fromDuplicateMerge, fromCardMerge, fromTotem, nonCopyable, sideDeckMod, nullifyGemsCost;
         public CardModificationInfo() { }
         public CardModificationInfo(Ability ability) { abilities.Add(ability); }
         public CardModificationInfo(int attackAdjustment, int healthAdjustment) { this.attackAdjustment = attackAdjustment; this.healthAdjustment = healthAdjustment; }
@@ -155,7 +163,7 @@ namespace DiskCardGame
         public CardTemple temple;
         public CardComplexity cardComplexity;
         public bool onePerDeck, hideAttackAndHealth, flipPortraitForStrafe;
-        public Texture portraitTex, alternatePortrait, pixelPortrait;
+        public Sprite portraitTex, alternatePortrait, pixelPortrait;
         public Texture2D titleGraphic;
         public Sprite portraitSprite, alternatePortraitSprite, pixelPortraitSprite;
         public Texture emissivePortrait;
@@ -165,6 +173,7 @@ namespace DiskCardGame
         public List<CardModificationInfo> mods = new List<CardModificationInfo>();
         List<Texture> decals = new List<Texture>();
         GameObject animatedPortrait;
+        internal Dictionary<string, string> extensionTable = new Dictionary<string, string>();
 
         public string DisplayedNameLocalized => displayedName;
         public string DisplayedNameEnglish => displayedName;
@@ -174,7 +183,7 @@ namespace DiskCardGame
         public int BloodCost => Math.Max(0, cost + mods.Sum(m => m.bloodCostAdjustment));
         public int BonesCost => Math.Max(0, bonesCost + mods.Sum(m => m.bonesCostAdjustment));
         public int EnergyCost => Math.Max(0, energyCost + mods.Sum(m => m.energyCostAdjustment));
-        public List<GemType> GemsCost => gemsCost;
+        public List<GemType> GemsCost => mods.Any(m => m.nullifyGemsCost) ? new List<GemType>() : gemsCost;
         public List<Ability> DefaultAbilities => abilities;
         public List<Ability> Abilities => abilities.Concat(mods.SelectMany(m => m.abilities)).Where(a => !mods.Any(m => m.negateAbilities.Contains(a))).ToList();
         public List<SpecialTriggeredAbility> SpecialAbilities => specialAbilities.Concat(mods.SelectMany(m => m.specialAbilities)).ToList();
@@ -185,7 +194,9 @@ namespace DiskCardGame
         public bool HasTrait(Trait t) => traits.Contains(t);
         public bool IsOfTribe(Tribe t) => tribes.Contains(t);
         public bool HasAbility(Ability a) => Abilities.Contains(a);
-        public object Clone() { var c = (CardInfo)MemberwiseClone(); c.mods = mods.Select(m => m.FullClone()).ToList(); c.abilities = new List<Ability>(abilities); c.specialAbilities = new List<SpecialTriggeredAbility>(specialAbilities); c.tribes = new List<Tribe>(tribes); c.traits = new List<Trait>(traits); c.metaCategories = new List<CardMetaCategory>(metaCategories); c.appearanceBehaviour = new List<CardAppearanceBehaviour.Appearance>(appearanceBehaviour); c.decals = new List<Texture>(decals); return c; }
+        // How much the card costs, all resources counted together.
+        public int CostTier => BloodCost * 3 + BonesCost + EnergyCost + GemsCost.Count * 3;
+        public object Clone() { var c = (CardInfo)MemberwiseClone(); c.mods = mods.Select(m => m.FullClone()).ToList(); c.abilities = new List<Ability>(abilities); c.specialAbilities = new List<SpecialTriggeredAbility>(specialAbilities); c.tribes = new List<Tribe>(tribes); c.traits = new List<Trait>(traits); c.metaCategories = new List<CardMetaCategory>(metaCategories); c.appearanceBehaviour = new List<CardAppearanceBehaviour.Appearance>(appearanceBehaviour); c.decals = new List<Texture>(decals); c.extensionTable = new Dictionary<string, string>(extensionTable); return c; }
     }
 
     public class EvolveParams { public CardInfo evolution; public int turnsToEvolve = 1; }
@@ -201,6 +212,12 @@ namespace DiskCardGame
             var info = AllData.FirstOrDefault(c => c.name == name);
             return info == null ? null : (CardInfo)info.Clone();
         }
+        // A copy of one of the rare cards, picked with the seed; null when there is none.
+        public static CardInfo GetRandomUnlockedRareCard(int seed)
+        {
+            var rares = GetUnlockedCards(CardMetaCategory.Rare, CardTemple.Nature);
+            return rares.Count == 0 ? null : rares[SeededRandom.Range(0, rares.Count, seed)];
+        }
         public static List<CardInfo> GetUnlockedCards(CardMetaCategory category, CardTemple temple) =>
             AllData.Where(c => c.metaCategories.Contains(category) && c.temple == temple).Select(c => (CardInfo)c.Clone()).ToList();
     }
@@ -212,6 +229,9 @@ namespace DiskCardGame
         public bool forceEmissivePortrait, hidePortrait, hiddenAttack, hiddenHealth;
         public string nameOverride;
         public Color attackTextColor = Color.black, healthTextColor = Color.black, nameTextColor = Color.black, portraitColor = Color.white;
+        public CardInfo baseInfo;
+        public int attack, health, energyCost;
+        public Color defaultAbilityColor = Color.black;
         public Dictionary<Ability, Texture> overriddenAbilityIcons = new Dictionary<Ability, Texture>();
         public List<Texture> temporaryDecals = new List<Texture>();
         public void OverrideAbilityIcon(Ability ability, Texture texture) => overriddenAbilityIcons[ability] = texture;
@@ -283,7 +303,7 @@ namespace DiskCardGame
         public void AddDecal(Texture texture) => RenderInfo.temporaryDecals.Add(texture);
     }
 
-    public class PlayableCardStatus { public int damageTaken; public bool hiddenAbility; }
+    public class PlayableCardStatus { public int damageTaken; public bool hiddenAbility; public List<Ability> hiddenAbilities = new List<Ability>(); }
 
     public partial class PlayableCard : Card
     {
@@ -326,7 +346,10 @@ namespace DiskCardGame
             foreach (var a in mod.abilities) TriggerHandler.AddAbility(a);
             foreach (var s in mod.specialAbilities) TriggerHandler.AddSpecial(s);
         }
-        public void RemoveTemporaryMod(CardModificationInfo mod) => TemporaryMods.Remove(mod);
+        public void RemoveTemporaryMod(CardModificationInfo mod, bool updateDisplay = true) => TemporaryMods.Remove(mod);
+        public void SetIsOpponentCard(bool opponentCard = true) => OpponentCard = opponentCard;
+        public void UpdateFaceUpOnBoardEffects() { }
+        public void SwitchToPortrait(Sprite portrait) { RenderInfo.portraitOverride = portrait; RenderCard(); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetPassiveAttackBuffs() => 0;
@@ -419,6 +442,7 @@ namespace DiskCardGame
             if (AbilitiesUtil.AbilityBehaviours.TryGetValue(ability, out var type) && (AbilitiesUtil.GetInfo(ability)?.canStack == true || !triggeredAbilities.Any(r => r.GetType() == type)))
                 triggeredAbilities.Add((TriggerReceiver)gameObject.AddComponent(type));
         }
+        public void AddAbility(SpecialTriggeredAbility ability) => AddSpecial(ability);
         internal void AddSpecial(SpecialTriggeredAbility ability)
         {
             if (AbilitiesUtil.SpecialBehaviours.TryGetValue(ability, out var type) && !specialAbilities.Any(r => r.GetType() == type))
@@ -493,6 +517,8 @@ namespace DiskCardGame
         public List<CardSlot> AllSlotsCopy => playerSlots.Concat(opponentSlots).ToList();
         public List<PlayableCard> CardsOnBoard => AllSlotsCopy.Where(s => s.Card != null).Select(s => s.Card).ToList();
         public List<CardSlot> GetSlots(bool getPlayerSlots) => getPlayerSlots ? PlayerSlotsCopy : OpponentSlotsCopy;
+        public CardSlot GetAdjacent(CardSlot slot, bool adjacentOnLeft) =>
+            GetSlots(slot.IsPlayerSlot).FirstOrDefault(s => s.Index == slot.Index + (adjacentOnLeft ? -1 : 1));
         public List<CardSlot> GetAdjacentSlots(CardSlot slot)
         {
             var row = GetSlots(slot.IsPlayerSlot);

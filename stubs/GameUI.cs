@@ -19,6 +19,17 @@ namespace DiskCardGame
         public List<List<Line>> repeatLines = new List<List<Line>>();
     }
 
+    // A card that speaks: each line it plays is shown by the text displayer.
+    public class TalkingCard : SpecialCardBehaviour
+    {
+        public readonly List<string> linesPlayed = new List<string>();
+        public IEnumerator PlayLine(DialogueEvent.Line line)
+        {
+            linesPlayed.Add(line.text);
+            yield break;
+        }
+    }
+
     public partial class DialogueEventStrings
     {
         private readonly string eventName;

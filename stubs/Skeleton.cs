@@ -2,13 +2,6 @@
 namespace TMPro {
   public partial class TextMeshPro {}
 }
-namespace BepInEx {
-  public partial class BaseUnityPlugin {}
-}
-namespace BepInEx.Configuration {
-  public partial class ConfigFile {}
-  public partial class ConfigDefinition {}
-}
 namespace DiskCardGame {
   public partial class AbilityIconInteractable {}
   public partial class AbilityPageContent {}
@@ -58,9 +51,7 @@ namespace InscryptionAPI.Triggers {
   public partial interface IPassiveAttackBuff {}
   public partial interface IPassiveHealthBuff {}
 }
-namespace BepInEx { public class BepInPlugin : System.Attribute { public BepInPlugin(string g,string n,string v){} } public class BepInDependency : System.Attribute { public enum DependencyFlags { HardDependency=1, SoftDependency=2 } public BepInDependency(string g, DependencyFlags f=DependencyFlags.HardDependency){} } }
 namespace Pixelplacement { public partial class Tween {} }
-namespace Infiniscryption.PackManagement { public partial class PackManager {} }
 namespace InscryptionAPI.Helpers { public static partial class TextureHelper {} }
 namespace InscryptionAPI.Helpers.Extensions { public static partial class Ext {} }
 namespace InscryptionAPI.TextureLoading { public static partial class TL {} }
@@ -72,5 +63,3 @@ namespace InscryptionAPI.TalkingCards { internal class _InscryptionAPI_TalkingCa
 namespace InscryptionAPI.TalkingCards.Helpers { internal class _InscryptionAPI_TalkingCards_Helpers {} }
 namespace InscryptionAPI.TalkingCards.Create { internal class _InscryptionAPI_TalkingCards_Create {} }
 namespace InscryptionAPI.TalkingCards.Animation { internal class _InscryptionAPI_TalkingCards_Animation {} }
-namespace BepInEx.Logging { internal class _BepInEx_Logging {} }
-namespace BepInEx.Bootstrap { internal class _BepInEx_Bootstrap {} }

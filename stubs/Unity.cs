@@ -17,6 +17,7 @@ namespace UnityEngine
             if (original is Component c) return (T)(Object)c.gameObject.Clone(null).GetComponent(c.GetType());
             return (T)original.MemberwiseClone();
         }
+        public static GameObject Instantiate(GameObject original, Transform parent) { GameObject copy = Instantiate(original); copy.transform.SetParent(parent, false); return copy; }
         public static void Destroy(Object o) { if (o is GameObject go) go.DestroyTree(); else if (o is Component c) { c.gameObject.components.Remove(c); c.destroyed = true; } else if (o != null) o.destroyed = true; }
         public static void Destroy(Object o, float delay) => Destroy(o);
         public static void DestroyImmediate(Object o) => Destroy(o);
@@ -97,6 +98,7 @@ namespace UnityEngine
     {
         internal virtual void AwakeInternal() { }
         public Coroutine StartCoroutine(IEnumerator routine) { Run(routine); return new Coroutine(); }
+        public void StopCoroutine(Coroutine routine) { }
         public void StopAllCoroutines() { }
         public static void Run(IEnumerator routine)
         {
@@ -125,6 +127,10 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 position { get => parent == null ? localPosition : parent.position + Vector3.Scale(parent.lossyScale, localPosition); set => localPosition = parent == null ? value : value - parent.position; }
+        public Quaternion rotation { get => parent == null ? localRotation : parent.rotation * localRotation; set => localRotation = parent == null ? value : Quaternion.Euler(value.euler - parent.rotation.euler); }
+        public Vector3 right => rotation * Vector3.right;
+        public Vector3 up => rotation * Vector3.up;
+        public Vector3 forward => rotation * Vector3.forward;
         public Vector3 lossyScale => parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale);
         public Vector3 eulerAngles { get; set; }
         public int childCount => children.Count;
@@ -245,6 +251,12 @@ namespace UnityEngine
         public static Quaternion LookRotation(Vector3 forward) => new Quaternion { euler = forward };
         public static Quaternion LookRotation(Vector3 forward, Vector3 up) => new Quaternion { euler = forward };
         public static Quaternion operator *(Quaternion a, Quaternion b) => Euler(a.euler + b.euler);
+        // Turns the point by the yaw (y) part of the rotation, which is all the mod rotates points by.
+        public static Vector3 operator *(Quaternion q, Vector3 v)
+        {
+            float r = q.euler.y * Mathf.PI / 180f;
+            return new Vector3(v.x * Mathf.Cos(r) + v.z * Mathf.Sin(r), v.y, -v.x * Mathf.Sin(r) + v.z * Mathf.Cos(r));
+        }
     }
 
     public partial struct Color
@@ -303,6 +315,22 @@ namespace UnityEngine
         public Color GetPixel(int x, int y) => x < 0 || y < 0 || x >= width || y >= height ? Color.clear : pixels[y * width + x];
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
         public Color[] GetPixels() => (Color[])pixels.Clone();
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            var block = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) block[j * blockWidth + i] = GetPixel(x + i, y + j);
+            return block;
+        }
+        public Color32[] GetPixels32() => Array.ConvertAll(pixels, c => (Color32)c);
+        public void SetPixels32(Color32[] colors) => SetPixels(Array.ConvertAll(colors, c => (Color)c));
+        public TextureWrapMode wrapMode;
+        // Copies from the active render texture, as the GPU read-back does.
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            RenderTexture from = RenderTexture.active;
+            for (int j = 0; j < (int)source.height; j++) for (int i = 0; i < (int)source.width; i++)
+                SetPixel(destX + i, destY + j, from == null ? Color.clear : from.GetPixel((int)source.x + i, (int)source.y + j));
+        }
         public void SetPixels(Color[] colors) => Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
@@ -314,6 +342,24 @@ namespace UnityEngine
             return true;
         }
         static int ReadInt(byte[] d, int i) => d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3];
+    }
+
+    public enum TextureWrapMode { Repeat, Clamp }
+
+    public class RenderTexture : Texture2D
+    {
+        public static RenderTexture active;
+        public RenderTexture(int width, int height) : base(width, height) { }
+        public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height);
+        public static void ReleaseTemporary(RenderTexture texture) { }
+    }
+
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest)
+        {
+            if (source is Texture2D from) for (int y = 0; y < dest.height; y++) for (int x = 0; x < dest.width; x++) dest.SetPixel(x, y, from.GetPixel(x, y));
+        }
     }
 
     public static class ImageConversion
@@ -355,7 +401,6 @@ namespace UnityEngine
         public bool HasProperty(string key) => true;
     }
 
-    public enum ShadowCastingMode { Off, On }
 
     public partial class Renderer : Component
     {
@@ -365,10 +410,19 @@ namespace UnityEngine
         public Material[] materials { get => new[] { material }; set => material = value.FirstOrDefault(); }
         public int sortingOrder, sortingLayerID;
         public string sortingLayerName;
-        public ShadowCastingMode shadowCastingMode;
+        public Rendering.ShadowCastingMode shadowCastingMode;
+        public Bounds bounds => new Bounds { center = transform.position, size = transform.lossyScale };
         public bool receiveShadows;
     }
     public class MeshRenderer : Renderer { }
+    public class Mesh : Object { public Bounds bounds = new Bounds { size = Vector3.one }; }
+    public class MeshFilter : Component { public Mesh sharedMesh; }
+    public class BoxCollider : Collider { public Vector3 size = Vector3.one, center; }
+    public class Animator : Behaviour
+    {
+        public string playing;
+        public void Play(string stateName, int layer, float normalizedTime) => playing = stateName;
+    }
 
     public partial class SpriteRenderer : Renderer
     {
@@ -394,4 +448,9 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => false;
     }
     public static class LayerMask { public static int NameToLayer(string name) => 0; }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off, On }
 }

@@ -65,6 +65,7 @@ namespace UnityEngine
         public int particleCount => particles.Count;
 
         public void Play() => isPlaying = true;
+        public void Clear() => particles.Clear();
         public void Stop(bool withChildren, ParticleSystemStopBehavior behavior)
         {
             isPlaying = false;
