@@ -1,5 +1,6 @@
 // Does BepInEx's part for the mod and no more: lays out the plugins folder (the built mod with its
-// Resources beside it), creates the plugins the way the loader does, calls Awake, then Start.
+// Resources beside it), creates the plugins the way the loader does, dependencies first, calls each
+// one's Awake, then each one's Start.
 using System;
 using System.IO;
 using System.Reflection;
@@ -10,8 +11,12 @@ using UnityEngine;
 Paths.PluginPath = AppContext.BaseDirectory;
 Paths.ConfigPath = Path.Combine(AppContext.BaseDirectory, "config");
 
-new GameObject("PackManager").AddComponent<PackPlugin>();
-FTN.Plugin plugin = new GameObject("FTN").AddComponent<FTN.Plugin>();
+BaseUnityPlugin[] plugins = {
+    new GameObject("Sigils").AddComponent<NevernamedsSigils.SigilsPlugin>(),
+    new GameObject("PackManager").AddComponent<PackPlugin>(),
+    new GameObject("FTN").AddComponent<FTN.Plugin>(),
+};
 foreach (string step in new[] { "Awake", "Start" })
-    typeof(FTN.Plugin).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(plugin, null);
-plugin.Logger.LogInfo("Started");
+    foreach (BaseUnityPlugin plugin in plugins)
+        plugin.GetType().GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(plugin, null);
+plugins[2].Logger.LogInfo("Started");

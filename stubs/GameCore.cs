@@ -189,6 +189,8 @@ namespace DiskCardGame
         public List<SpecialTriggeredAbility> SpecialAbilities => specialAbilities.Concat(mods.SelectMany(m => m.specialAbilities)).ToList();
         public SpecialStatIcon SpecialStatIcon => specialStatIcon;
         public List<Texture> TempDecals => decals;
+        // The decals the card is drawn with: its own.
+        public List<Texture> Decals { [MethodImpl(MethodImplOptions.NoInlining)] get => new List<Texture>(decals); }
         public List<CardMetaCategory> MetaCategories => metaCategories;
         public List<Tribe> Tribes => tribes;
         public bool HasTrait(Trait t) => traits.Contains(t);
@@ -448,7 +450,9 @@ namespace DiskCardGame
             if (AbilitiesUtil.SpecialBehaviours.TryGetValue(ability, out var type) && !specialAbilities.Any(r => r.GetType() == type))
                 specialAbilities.Add((TriggerReceiver)gameObject.AddComponent(type));
         }
-        IEnumerable<TriggerReceiver> Live()
+        IEnumerable<TriggerReceiver> Live() => GetAllReceivers();
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public List<TriggerReceiver> GetAllReceivers()
         {
             var card = GetComponent<PlayableCard>();
             var all = card == null ? new List<Ability>() : card.AllAbilities();
@@ -560,6 +564,11 @@ namespace DiskCardGame
                 if (other.TriggerHandler.RespondsToTrigger(Trigger.OtherCardResolve, card)) yield return other.TriggerHandler.OnTrigger(Trigger.OtherCardResolve, card);
         }
 
+        // Whether the chosen sacrifices leave a player slot free for the card: an empty slot, or a sacrificed card that leaves its slot.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool SacrificesCreateRoomForCard(PlayableCard card, List<CardSlot> sacrifices) =>
+            playerSlots.Exists(s => s.Card == null) || sacrifices.Exists(s => s.Card != null && s.Card.CanBeSacrificed);
+
         public IEnumerator CreateCardInSlot(CardInfo info, CardSlot slot, float transitionLength = 0.1f, bool resolveTriggers = true)
         {
             var card = PlayableCard.Spawn(info, !slot.IsPlayerSlot);
@@ -579,6 +588,14 @@ namespace DiskCardGame
 
     public partial class CombatPhaseManager : ManagedBehaviour
     {
+        // One card's strikes at every slot it opposes.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public IEnumerator SlotAttackSequence(CardSlot slot)
+        {
+            if (slot.Card == null) yield break;
+            foreach (var target in slot.Card.GetOpposingSlots())
+                yield return SlotAttackSlot(slot, target);
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerator SlotAttackSlot(CardSlot attackingSlot, CardSlot opposingSlot, float waitAfter = 0f)
         {
@@ -626,9 +643,7 @@ namespace DiskCardGame
         {
             var board = Singleton<BoardManager>.Instance;
             foreach (var slot in board.GetSlots(playerIsAttacker))
-                if (slot.Card != null)
-                    foreach (var target in slot.Card.GetOpposingSlots())
-                        yield return CombatPhaseManager.SlotAttackSlot(slot, target);
+                yield return CombatPhaseManager.SlotAttackSequence(slot);
         }
 
         public IEnumerator DoTurnEnd(bool playerTurnEnd)
