@@ -14,11 +14,11 @@ public class StartTests
         Assert.Contains(SpecialTriggeredAbilityManager.AllSpecialTriggers, a => a.AbilityName == "GoodFortune");
         Assert.Contains(CardManager.AllCardsCopy, c => c.name == "FTN_Carbuncle");
 
-        var patched = Harmony.GetAllPatchedMethods().SelectMany(m => Harmony.GetPatchInfo(m).Owners.Select(o => (m, o))).Where(p => p.o == FTN.Plugin.PluginGuid).Select(p => p.m).ToList();
-        foreach (var type in typeof(FTN.Plugin).Assembly.GetTypes().Where(t => t.GetCustomAttributes(typeof(HarmonyPatch), false).Any()))
-        {
-            var original = new PatchClassProcessor(new Harmony("check"), type);
-            Assert.True(patched.Count > 0, type.Name);
-        }
+        var applied = Harmony.GetAllPatchedMethods().Select(Harmony.GetPatchInfo)
+            .SelectMany(i => i.Prefixes.Concat(i.Postfixes).Concat(i.Transpilers).Concat(i.Finalizers))
+            .Where(p => p.owner == FTN.Plugin.PluginGuid).Select(p => p.PatchMethod.DeclaringType).ToHashSet();
+        var patchClasses = typeof(FTN.Plugin).Assembly.GetTypes().Where(t => t.GetCustomAttributes(typeof(HarmonyPatch), false).Any()
+            && (AccessTools.Method(t, "Prepare") is not { } prepare || (bool)prepare.Invoke(null, prepare.GetParameters().Length == 0 ? null : new object[] { null })));
+        Assert.All(patchClasses, t => Assert.Contains(t, applied));
     }
 }
