@@ -65,7 +65,6 @@ public class CardListTests
         {
             FTN.FTNConfig.Init(new ConfigFile(path, true));
             Assert.False(FTN.FTNConfig.EnableFriend.Value);
-            CardManager.SyncCardList();
             string text = File.ReadAllText(path);
             Assert.DoesNotContain("[Secrets]", text);
             Assert.Contains("EnableFriend = false", text, Ci);
