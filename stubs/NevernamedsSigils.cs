@@ -44,10 +44,11 @@ namespace NevernamedsSigils
         public override IEnumerator OnTurnEnd(bool playerTurnEnd) { yield return Card.TakeDamage(1, null); }
     }
 
-    // Dies at its owner's turn end.
+    // Dies at its owner's turn end; its icon shows the turns left.
     public class Doomed : AbilityBehaviour
     {
         public static Ability ability;
+        private static Dictionary<int, Texture> countDownIcons = new Dictionary<int, Texture> { { 1, new Texture2D(2, 2) }, { 2, new Texture2D(2, 2) }, { 3, new Texture2D(2, 2) } };
         public override Ability Ability => ability;
         public override bool RespondsToTurnEnd(bool playerTurnEnd) => playerTurnEnd != Card.OpponentCard;
         [MethodImpl(MethodImplOptions.NoInlining)]
