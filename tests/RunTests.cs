@@ -132,4 +132,76 @@ public class RunTests
         Assert.Contains(NevernamedsSigils.Doomed.ability, grin.Abilities);
         Assert.Equal(0, grin.BloodCost + grin.BonesCost + grin.EnergyCost);
     }
+
+    [Fact]
+    public void EggFromTheSecretTreeBringsTheFriendBattleAndAWinKeepsTheFriend()
+    {
+        BoardManager board = Game.Battle(); EndSecret();
+        FTN.FTNConfig.TreeChance.Value = 1;
+        var terrain = EncounterBuilder.BuildTerrainCondition(new CardInfo[] { null, new CardInfo { name = "Tree" } }, new CardInfo[2]);
+        Assert.Equal("FTN_Tree", terrain.cardsInPlayerSlots[1].name);
+
+        RunState.Run.playerDeck.AddCard(CardLoader.GetCardByName("FTN_Egg"));
+        EncounterData encounter = EncounterBuilder.Build(new CardBattleNodeData());
+        Assert.Equal("FTN_Friend", encounter.opponentTurnPlan[0][0].name);
+        var opponent = new GameObject("Opponent").AddComponent<Opponent>();
+        Assert.False(opponent.CanOfferSurrender());
+        FTN.FriendSecret.friendArrived = false;
+        Game.Run(opponent.QueueNewCards());
+        Game.Run(opponent.QueueNewCards());
+        Assert.Single(board.opponentSlots, s => s.Card?.Info.name == "FTN_Friend");
+
+        Singleton<TurnManager>.Instance.PlayerWon = true;
+        Game.Run(Singleton<TurnManager>.Instance.CleanupPhase());
+        Assert.Equal(new[] { "FTN_Friend" }, RunState.Run.playerDeck.Cards.Select(c => c.name));
+        Assert.Null(FTN.SecretBattle.Current);
+        Assert.True(opponent.CanOfferSurrender());
+    }
+
+    [Fact]
+    public void SecretTreeIsNotOfferedOnceTheEggIsInTheDeck()
+    {
+        Game.Battle();
+        FTN.FTNConfig.TreeChance.Value = 1;
+        RunState.Run.playerDeck.AddCard(CardLoader.GetCardByName("FTN_Egg"));
+        var terrain = EncounterBuilder.BuildTerrainCondition(new CardInfo[] { new CardInfo { name = "Tree" } }, new CardInfo[1]);
+        Assert.Equal("Tree", terrain.cardsInPlayerSlots[0].name);
+    }
+
+    [Fact]
+    public void OldDebtAtTheRemovalAltarGivesBuerInsteadOfTheBoon()
+    {
+        Game.Battle();
+        var altar = new GameObject("Altar").AddComponent<CardRemoveSequencer>();
+        var debt = new GameObject("Debt").AddComponent<SelectableCard>();
+        debt.SetInfo(CardLoader.GetCardByName("FTN_OldDebt"));
+        RunState.Run.playerDeck.AddCard(debt.Info);
+        Traverse.Create(altar).Field<SelectCardFromDeckSlot>("sacrificeSlot").Value.Card = debt;
+        altar.OnSelectionEnded();
+        Assert.Equal("FTN_Buer", BoonsUtil.CreateCardForBoon(BoonData.Type.StartingBones).name);
+        var boon = new GameObject("Boon").AddComponent<SelectableCard>();
+        altar.OnBoonSelected(boon);
+        Assert.Equal(new[] { "FTN_Buer" }, RunState.Run.playerDeck.Cards.Select(c => c.name));
+        Assert.True(Traverse.Create(altar).Field<bool>("boonTaken").Value);
+        Assert.False(boon.InteractionEnabled);
+        Assert.Equal("BoonStartingBones", BoonsUtil.CreateCardForBoon(BoonData.Type.StartingBones).name);
+    }
+
+    [Fact]
+    public void AWinOnTurnFiveWithFiveBonesAndFiveCardsGivesOldDebtOncePerRun()
+    {
+        BoardManager board = Game.Battle();
+        new GameObject("Text").AddComponent<TextDisplayer>();
+        InscryptionAPI.Saves.ModdedSaveManager.RunState = new InscryptionAPI.Saves.ModdedSaveData();
+        TurnManager turns = Singleton<TurnManager>.Instance;
+        turns.TurnNumber = 5; turns.PlayerWon = true;
+        ResourcesManager.Instance.PlayerBones = 5;
+        for (int i = 0; i < 5; i++) PlayerHand.Instance.CardsInHand.Add(PlayableCard.Spawn(CardLoader.GetCardByName("FTN_Shoggoth")));
+        Game.Run(turns.CleanupPhase());
+        Assert.Equal(new[] { "FTN_OldDebt" }, RunState.Run.playerDeck.Cards.Select(c => c.name));
+        RunState.Run.playerDeck.Cards.Clear();
+        turns.TurnNumber = 5;
+        Game.Run(turns.CleanupPhase());
+        Assert.Empty(RunState.Run.playerDeck.Cards);
+    }
 }
