@@ -473,8 +473,8 @@ namespace FTN
             card.Anim.SetMarkedForSacrifice(false);
             card.Anim.PlaySacrificeParticles();
             // Die handlers on the disguise fire here, before it changes form.
-            if (card.TriggerHandler.RespondsToTrigger(Trigger.Die, new object[0]))
-                yield return card.TriggerHandler.OnTrigger(Trigger.Die, new object[0]);
+            if (card.TriggerHandler.RespondsToTrigger(Trigger.Die, true, null))
+                yield return card.TriggerHandler.OnTrigger(Trigger.Die, true, null);
             yield return new WaitForSeconds(0.2f);
             AudioController.Instance.PlaySound2D("Boggart");
             // Transforms in place, so the boggart keeps the disguise's slot;

@@ -204,4 +204,46 @@ public class RunTests
         Game.Run(turns.CleanupPhase());
         Assert.Empty(RunState.Run.playerDeck.Cards);
     }
+
+    [Fact]
+    public void UndrawnCardsGatherDustWhileTheBunnyIsInTheDeckAndDrawingOneBringsTheBunny()
+    {
+        Game.Battle();
+        CardInfo left = CardLoader.GetCardByName("FTN_Shoggoth");
+        RunState.Run.playerDeck.AddCard(left);
+        Singleton<CardDrawPiles>.Instance.Deck.AddCard(left);
+        Game.Run(Singleton<TurnManager>.Instance.CleanupPhase());
+        Assert.False(FTN.GatheringDust.IsDusty(left));
+
+        RunState.Run.playerDeck.AddCard(CardLoader.GetCardByName("FTN_DustBunny"));
+        Game.Run(Singleton<TurnManager>.Instance.CleanupPhase());
+        Assert.True(FTN.GatheringDust.IsDusty(left));
+        Assert.Contains(FTN.GatheringDust.Decal(left), left.Decals);
+
+        Singleton<CardDrawPiles>.Instance.Deck.Draw(left);
+        Assert.False(FTN.GatheringDust.IsDusty(left));
+        Assert.DoesNotContain(FTN.GatheringDust.Decal(left), left.Decals);
+        Assert.Single(PlayerHand.Instance.CardsInHand, c => c.Info.name == "FTN_DustBunny");
+    }
+
+    [Fact]
+    public void BoggartHidesAsTheFirstSideCardAndASacrificeRevealsIt()
+    {
+        BoardManager board = Game.Battle();
+        if (CardLoader.GetCardByName("Squirrel") == null)
+            CardLoader.AllData.Add(new CardInfo { name = "Squirrel", displayedName = "Squirrel", baseHealth = 1, tribes = { Tribe.Squirrel } });
+        RunState.Run.playerDeck.AddCard(CardLoader.GetCardByName("FTN_Boggart"));
+        var piles = new GameObject("Part1Piles").AddComponent<Part1CardDrawPiles>();
+        Assert.Empty(piles.DeckData);
+        CardInfo disguise = piles.SideDeckData[0];
+        Assert.Equal("Squirrel", disguise.name);
+        Assert.True(FTN.HiddenBoggart.IsDisguise(disguise));
+
+        PlayableCard card = PlayableCard.Spawn(disguise);
+        Game.Run(board.ResolveCardOnBoard(card, board.playerSlots[0]));
+        Game.Run(card.Sacrifice());
+        Assert.Equal("FTN_Boggart", card.Info.name);
+        Assert.Same(card, board.playerSlots[0].Card);
+        Assert.False(card.Dead);
+    }
 }
