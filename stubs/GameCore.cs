@@ -462,7 +462,7 @@ namespace DiskCardGame
         public IEnumerator OnTrigger(Trigger trigger, params object[] args)
         {
             foreach (var r in Live())
-                if (r.RespondsTo(trigger, args)) yield return r.On(trigger, args);
+                if (r && r.RespondsTo(trigger, args)) yield return r.On(trigger, args);
         }
     }
 
