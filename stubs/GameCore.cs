@@ -312,6 +312,7 @@ namespace DiskCardGame
         public CardSlot Slot;
         public bool OpponentCard;
         public bool Dead;
+        bool dying;
         public CardSlot OriginatedFromSlot;
         public PlayableCardStatus Status = new PlayableCardStatus();
         public List<CardModificationInfo> TemporaryMods = new List<CardModificationInfo>();
@@ -354,9 +355,12 @@ namespace DiskCardGame
         public void SwitchToPortrait(Sprite portrait) { RenderInfo.portraitOverride = portrait; RenderCard(); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public int GetPassiveAttackBuffs() => 0;
+        public int GetPassiveAttackBuffs() => Receivers<InscryptionAPI.Triggers.IPassiveAttackBuff>().Sum(b => b.GetPassiveAttackBuff(this));
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public int GetPassiveHealthBuffs() => 0;
+        public int GetPassiveHealthBuffs() => Receivers<InscryptionAPI.Triggers.IPassiveHealthBuff>().Sum(b => b.GetPassiveHealthBuff(this));
+        // The receivers of an API trigger among the cards on the board.
+        internal static List<T> Receivers<T>() => Singleton<BoardManager>.Instance == null ? new List<T>() :
+            Singleton<BoardManager>.Instance.CardsOnBoard.Where(c => !c.Dead).SelectMany(c => c.TriggerHandler.GetAllReceivers().OfType<T>()).ToList();
 
         public bool CanBeSacrificed { [MethodImpl(MethodImplOptions.NoInlining)] get => !FaceDown && !Info.HasTrait(Trait.Terrain); }
 
@@ -373,7 +377,17 @@ namespace DiskCardGame
         public bool AttackIsBlocked(CardSlot opposingSlot) => opposingSlot?.Card != null && opposingSlot.Card.HasAbility(Ability.Flying) == false && HasAbility(Ability.Flying) && false;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public List<CardSlot> GetOpposingSlots() => Slot?.opposingSlot == null ? new List<CardSlot>() : new List<CardSlot> { Slot.opposingSlot };
+        public List<CardSlot> GetOpposingSlots()
+        {
+            var slots = Slot?.opposingSlot == null ? new List<CardSlot>() : new List<CardSlot> { Slot.opposingSlot };
+            foreach (var r in TriggerHandler.GetAllReceivers().OfType<InscryptionAPI.Triggers.IGetOpposingSlots>().Where(r => r.RespondsToGetOpposingSlots()).ToList())
+            {
+                var added = r.GetOpposingSlots(new List<CardSlot>(slots), new List<CardSlot>());
+                if (r.RemoveDefaultAttackSlot()) slots.Remove(Slot.opposingSlot);
+                slots.AddRange(added);
+            }
+            return slots;
+        }
 
         public bool IsFlyingAttackingReach() => false;
 
@@ -389,10 +403,12 @@ namespace DiskCardGame
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerator Die(bool wasSacrifice, PlayableCard killer = null, bool playSound = true)
         {
-            if (Dead) yield break;
-            Dead = true;
+            if (Dead || dying) yield break;
+            dying = true;
             CardSlot slot = Slot;
+            // The dying card is still on the board while its own death triggers run.
             if (TriggerHandler.RespondsToTrigger(Trigger.Die, wasSacrifice, killer)) yield return TriggerHandler.OnTrigger(Trigger.Die, wasSacrifice, killer);
+            Dead = true;
             if (Singleton<GlobalTriggerHandler>.Instance != null)
                 yield return Singleton<GlobalTriggerHandler>.Instance.TriggerCardsOnBoard(Trigger.OtherCardDie, false, this, slot, !wasSacrifice, killer);
             UnassignFromSlot();
@@ -594,7 +610,11 @@ namespace DiskCardGame
         {
             if (slot.Card == null) yield break;
             foreach (var target in slot.Card.GetOpposingSlots())
+            {
                 yield return SlotAttackSlot(slot, target);
+                foreach (var r in PlayableCard.Receivers<InscryptionAPI.Triggers.IOnPostSingularSlotAttackSlot>())
+                    if (r.RespondsToPostSingularSlotAttackSlot(slot, target)) yield return r.OnPostSingularSlotAttackSlot(slot, target);
+            }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerator SlotAttackSlot(CardSlot attackingSlot, CardSlot opposingSlot, float waitAfter = 0f)
@@ -604,7 +624,11 @@ namespace DiskCardGame
             if (opposingSlot.Card != null && !attacker.AttackIsBlocked(opposingSlot))
                 yield return opposingSlot.Card.TakeDamage(attacker.Attack, attacker);
             else if (opposingSlot.Card == null)
+            {
                 DamageDealtThisPhase += attacker.Attack;
+                foreach (var r in PlayableCard.Receivers<InscryptionAPI.Triggers.IOnCardDealtDamageDirectly>())
+                    if (r.RespondsToCardDealtDamageDirectly(attacker, opposingSlot, attacker.Attack)) yield return r.OnCardDealtDamageDirectly(attacker, opposingSlot, attacker.Attack);
+            }
         }
         public int DamageDealtThisPhase;
     }

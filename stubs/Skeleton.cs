@@ -45,11 +45,12 @@ namespace InscryptionAPI.CardCosts {
 namespace DiskCardGame {
 }
 namespace InscryptionAPI.Triggers {
-  public partial interface IGetOpposingSlots {}
-  public partial interface IOnCardDealtDamageDirectly {}
-  public partial interface IOnPostSingularSlotAttackSlot {}
-  public partial interface IPassiveAttackBuff {}
-  public partial interface IPassiveHealthBuff {}
+  // The API's extra triggers; the game stand-in asks every card on the board.
+  public partial interface IGetOpposingSlots { bool RespondsToGetOpposingSlots(); System.Collections.Generic.List<DiskCardGame.CardSlot> GetOpposingSlots(System.Collections.Generic.List<DiskCardGame.CardSlot> originalSlots, System.Collections.Generic.List<DiskCardGame.CardSlot> otherAddedSlots); bool RemoveDefaultAttackSlot(); }
+  public partial interface IOnCardDealtDamageDirectly { bool RespondsToCardDealtDamageDirectly(DiskCardGame.PlayableCard attacker, DiskCardGame.CardSlot opposingSlot, int damage); System.Collections.IEnumerator OnCardDealtDamageDirectly(DiskCardGame.PlayableCard attacker, DiskCardGame.CardSlot opposingSlot, int damage); }
+  public partial interface IOnPostSingularSlotAttackSlot { bool RespondsToPostSingularSlotAttackSlot(DiskCardGame.CardSlot attackingSlot, DiskCardGame.CardSlot targetSlot); System.Collections.IEnumerator OnPostSingularSlotAttackSlot(DiskCardGame.CardSlot attackingSlot, DiskCardGame.CardSlot targetSlot); }
+  public partial interface IPassiveAttackBuff { int GetPassiveAttackBuff(DiskCardGame.PlayableCard target); }
+  public partial interface IPassiveHealthBuff { int GetPassiveHealthBuff(DiskCardGame.PlayableCard target); }
 }
 namespace Pixelplacement { public partial class Tween {} }
 namespace InscryptionAPI.Helpers { public static partial class TextureHelper {} }

@@ -93,4 +93,146 @@ public class SigilTests3
         Game.Run(Turns.DoTurnEnd(true));
         Assert.True(grin.Dead);
     }
+
+    static CardInfo Costing(string name, int blood, int attack = 0, int health = 3) { CardInfo c = Card(name, attack, health); c.cost = blood; return c; }
+    static CardInfo GameCard(string name)
+    {
+        if (CardLoader.GetCardByName(name) == null) { CardInfo c = Card(name, 0, 1); c.tribes.Add(Tribe.Squirrel); CardLoader.AllData.Add(c); }
+        return CardLoader.GetCardByName(name);
+    }
+    static CardDrawPiles3D Piles => (CardDrawPiles3D)Singleton<CardDrawPiles>.Instance;
+
+    [Fact]
+    public void HowlBuffsCanineAlliesWhoStrikeBackAtItsAttacker()
+    {
+        BoardManager board = Game.Battle();
+        Put(With(Card("Howler", 0, 5), FTN.Howl.ability), board.playerSlots[0]);
+        CardInfo wolf = Card("Wolf", 1, 1); wolf.tribes.Add(Tribe.Canine);
+        PlayableCard ally = Put(wolf, board.playerSlots[2]);
+        PlayableCard striker = Put(Card("Striker", 1, 5), board.opponentSlots[0]);
+        Assert.Equal((2, 2), (ally.Attack, ally.Health));
+        Game.Run(Turns.DoCombatPhase(false));
+        Assert.Equal(3, striker.Health);
+    }
+
+    [Fact]
+    public void BloodseekerStrikesTheCostliestNearestFoe()
+    {
+        BoardManager board = Game.Battle();
+        Put(With(Card("Seeker", 1, 1), FTN.Bloodseeker.ability), board.playerSlots[1]);
+        PlayableCard near = Put(Costing("Near", 2), board.opponentSlots[0]);
+        PlayableCard cheap = Put(Costing("Cheap", 1), board.opponentSlots[2]);
+        PlayableCard far = Put(Costing("Far", 2), board.opponentSlots[3]);
+        Game.Run(Turns.DoCombatPhase(true));
+        Assert.Equal((2, 3, 3), (near.Health, cheap.Health, far.Health));
+        Assert.Equal(0, Turns.CombatPhaseManager.DamageDealtThisPhase);
+    }
+
+    [Fact]
+    public void BloodseekerWithNoCostlyFoeAttacksAsUsual()
+    {
+        BoardManager board = Game.Battle();
+        Put(With(Card("Seeker", 1, 1), FTN.Bloodseeker.ability), board.playerSlots[1]);
+        PlayableCard free = Put(Costing("Free", 0), board.opponentSlots[0]);
+        Game.Run(Turns.DoCombatPhase(true));
+        Assert.Equal(3, free.Health);
+        Assert.Equal(1, Turns.CombatPhaseManager.DamageDealtThisPhase);
+    }
+
+    [Theory]
+    [InlineData(Trait.None, true)]
+    [InlineData(Trait.Terrain, false)]
+    public void KrampusSacksAFoeThatStruckDirectlyButNoTerrain(Trait trait, bool sacked)
+    {
+        BoardManager board = Game.Battle();
+        Game.Play("FTN_Krampus", board.playerSlots[0]);
+        CardInfo info = Card("Raider", 1, 1); info.traits.Add(trait);
+        PlayableCard raider = Put(info, board.opponentSlots[1]);
+        Game.Run(Turns.DoCombatPhase(false));
+        Game.Run(Turns.DoTurnEnd(false));
+        Assert.Equal(sacked, board.opponentSlots[1].Card == null);
+    }
+
+    [Theory]
+    [InlineData(true, 4)]
+    [InlineData(false, 3)]
+    public void KoboldInTheDeckAddsACostlyCardToTheOpeningHand(bool kobold, int drawn)
+    {
+        Game.Battle();
+        if (kobold) RunState.Run.playerDeck.AddCard(CardLoader.GetCardByName("FTN_Kobold"));
+        Piles.Deck.Cards.AddRange(new[] { Card("A"), Card("B"), Card("C"), Card("Free"), Costing("Costly", 1) });
+        Game.Run(Piles.DrawOpeningHand());
+        var hand = Singleton<PlayerHand>.Instance.CardsInHand.Select(c => c.Info.name).ToList();
+        Assert.Equal(drawn, hand.Count);
+        Assert.Equal(kobold, hand.Contains("Costly"));
+    }
+
+    static CardInfo Merger() { CardInfo host = Card("Host", 1, 1); host.specialAbilities.Add(FTN.MergeWithAnyCard.ability); return host; }
+
+    [Fact]
+    public void MergeWithAnyCardGraftsAnyDeckCardOntoTheHost()
+    {
+        Game.Battle();
+        CardInfo host = Merger(), food = With(Card("Food", 2, 3), Ability.Flying);
+        RunState.Run.playerDeck.AddCard(host); RunState.Run.playerDeck.AddCard(food);
+        CardInfo merged = new UnityEngine.GameObject("Merge").AddComponent<DuplicateMergeSequencer>().MergeCards(food, host);
+        Assert.Same(host, merged);
+        Assert.Equal((3, 4), (host.Attack, host.Health));
+        Assert.True(host.HasAbility(Ability.Flying));
+        Assert.Equal(new[] { host }, RunState.Run.playerDeck.Cards);
+    }
+
+    [Fact]
+    public void MergeWithAnyCardStopsAtFourGraftedSigilsAndRefusesAOnePerDeckFood()
+    {
+        Game.Battle();
+        var merge = new UnityEngine.GameObject("Merge").AddComponent<DuplicateMergeSequencer>();
+        CardInfo host = Merger(), food = With(Card("Food"), Ability.Flying, Ability.Strafe);
+        host.mods.Add(new CardModificationInfo { fromDuplicateMerge = true, abilities = { Ability.Evolve, Ability.Submerge, Ability.Sacrificial } });
+        CardInfo rare = With(Card("Rare", 5, 5), Ability.BoneDigger); rare.onePerDeck = true;
+        RunState.Run.playerDeck.AddCard(host); RunState.Run.playerDeck.AddCard(food); RunState.Run.playerDeck.AddCard(rare);
+        merge.MergeCards(host, food);
+        Assert.True(host.HasAbility(Ability.Flying));
+        Assert.False(host.HasAbility(Ability.Strafe));
+        merge.MergeCards(host, rare);
+        Assert.False(host.HasAbility(Ability.BoneDigger));
+        Assert.Equal(2, host.Attack);
+    }
+
+    [Theory]
+    [InlineData(1, 2)]
+    [InlineData(0, 0)]
+    public void FlittingHidesInTheSideDeckUnlessItIsEmpty(int side, int after)
+    {
+        BoardManager board = Game.Battle();
+        for (int i = 0; i < side; i++) Piles.SideDeck.AddCard(Card("Side"));
+        PlayableCard card = Put(With(Card("Flitter"), FTN.Flitting.ability), board.playerSlots[0]);
+        Game.Run(card.Die(false));
+        Assert.Equal(after, Piles.SideDeck.CardsInDeck);
+        Assert.Equal(after > 0, Piles.SideDeck.Cards.Any(c => c.name == "Flitter"));
+    }
+
+    [Fact]
+    public void PlayDeadDisguiseFlitsBackAsADisguiseWhenItDies()
+    {
+        BoardManager board = Game.Battle();
+        GameCard("Squirrel");
+        Piles.SideDeck.AddCard(Card("Side"));
+        CardInfo disguise = Card("Squirrel"); disguise.specialAbilities.Add(FTN.PlayDead.ability);
+        Game.Run(Put(disguise, board.playerSlots[0]).Die(false));
+        CardInfo hidden = Piles.SideDeck.Cards.Last();
+        Assert.Equal("Squirrel", hidden.name);
+        Assert.Contains(FTN.PlayDead.ability, hidden.SpecialAbilities);
+    }
+
+    [Fact]
+    public void BoggartSharesItsGainedSigilsWithSquirrels()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard squirrel = Put(GameCard("Squirrel"), board.playerSlots[1]);
+        PlayableCard boggart = Game.Play("FTN_Boggart", board.playerSlots[0]);
+        boggart.AddTemporaryMod(new CardModificationInfo(Ability.Strafe));
+        boggart.GetComponent<FTN.ShareWithSquirrels>().ManagedUpdate();
+        Assert.True(squirrel.HasAbility(Ability.Strafe));
+    }
 }
