@@ -235,4 +235,80 @@ public class SigilTests3
         boggart.GetComponent<FTN.ShareWithSquirrels>().ManagedUpdate();
         Assert.True(squirrel.HasAbility(Ability.Strafe));
     }
+
+    [Theory]
+    [InlineData(null, "FTN_RearmingTrap")]
+    [InlineData("NoSuchCard", "Trap")]
+    public void TrapmakerSetsATrapFacingAFoe(string trap, string made)
+    {
+        BoardManager board = Game.Battle();
+        GameCard("Trap");
+        CardInfo maker = CardLoader.GetCardByName("FTN_Machination");
+        if (trap != null) maker.extensionTable["TrapmakerTrapOverride"] = trap;
+        Put(maker, board.playerSlots[0]);
+        Put(Card("Foe"), board.opponentSlots[2]);
+        Put(Card("Blocked"), board.playerSlots[3]); Put(Card("Foe2"), board.opponentSlots[3]);
+        Game.Run(Turns.DoTurnEnd(true));
+        Assert.Equal(made, board.playerSlots[2].Card?.Info.name);
+        Assert.Null(board.playerSlots[1].Card);
+        Assert.Equal("Blocked", board.playerSlots[3].Card.Info.name);
+    }
+
+    [Fact]
+    public void ShoggothAbsorbsAChosenCreatureOncePerTurnLeavingNegativeSigils()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard shog = Game.Play("FTN_Shoggoth", board.playerSlots[0]);
+        Put(With(Card("Prey", 2, 3), FTN.Sack.ability, FTN.Restless.ability), board.opponentSlots[1]);
+        var unknowable = shog.GetComponent<FTN.Unknowable>();
+        board.playerTarget = board.opponentSlots[1];
+        Assert.True(unknowable.CanActivate());
+        Game.Run(unknowable.Activate());
+        Assert.Null(board.opponentSlots[1].Card);
+        Assert.Equal((2, 5), (shog.Attack, shog.Health));
+        Assert.True(shog.HasAbility(FTN.Sack.ability));
+        Assert.False(shog.HasAbility(FTN.Restless.ability));
+        Put(Card("Next"), board.opponentSlots[2]);
+        Assert.False(unknowable.CanActivate());
+    }
+
+    [Fact]
+    public void ShoggothCannotAbsorbTerrain()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard shog = Game.Play("FTN_Shoggoth", board.playerSlots[0]);
+        CardInfo rock = Card("Rock", 0, 5); rock.traits.Add(Trait.Terrain);
+        Put(rock, board.opponentSlots[1]);
+        var unknowable = shog.GetComponent<FTN.Unknowable>();
+        Assert.False(unknowable.CanActivate());
+        Put(Card("Prey"), board.opponentSlots[2]);
+        board.playerTarget = board.opponentSlots[1];
+        Game.Run(unknowable.Activate());
+        Assert.NotNull(board.opponentSlots[1].Card);
+        Assert.Equal(0, shog.Attack);
+    }
+
+    [Fact]
+    public void UnknowablePageWrithesUntilAnotherAbilityIsShown()
+    {
+        Game.Battle();
+        var page = new UnityEngine.GameObject("Page").AddComponent<AbilityPageContent>();
+        page.ShowAbility(FTN.Unknowable.ability);
+        var writhing = page.GetComponent<FTN.WrithingText>();
+        Assert.True(writhing.enabled);
+        page.ShowAbility(FTN.Restless.ability);
+        Assert.False(writhing.enabled);
+    }
+
+    [Fact]
+    public void RememberedCardNameWrithesWhenShown()
+    {
+        var shown = new UnityEngine.GameObject("Card").AddComponent<CardDisplayer3D>();
+        var text = (TMPro.TextMeshPro)typeof(CardDisplayer3D).GetField("nameText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(shown);
+        shown.SetName("PLAIN");
+        Assert.Equal(0, text.textInfo.characterCount);
+        FTN.Unknowable_CardName.Remember("WRITHING");
+        shown.SetName("WRITHING");
+        Assert.NotEqual(UnityEngine.Vector3.zero, text.textInfo.meshInfo[0].vertices[0]);
+    }
 }
