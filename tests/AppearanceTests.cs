@@ -1,0 +1,143 @@
+using System.Collections.Generic;
+using System.Linq;
+using DiskCardGame;
+using HarmonyLib;
+using InscryptionAPI.Card;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+public class AppearanceTests
+{
+    static PlayableCard Spawn(string name) => PlayableCard.Spawn(CardLoader.GetCardByName(name));
+
+    [Fact]
+    public void EmissionAppearancesLightThePortraitInTheirColourAndResetToSeafoam()
+    {
+        Game.Battle();
+        PlayableCard krampus = Spawn("FTN_Krampus"), shoggoth = Spawn("FTN_Shoggoth"), boggart = Spawn("FTN_Boggart");
+        Assert.True(krampus.RenderInfo.forceEmissivePortrait);
+        Assert.Equal(GameColors.Instance.yellow, krampus.StatsLayer.EmissionColor);
+        Assert.Equal(FTN.LimeEmission.Glow(), boggart.StatsLayer.EmissionColor);
+        Assert.Null(boggart.RenderInfo.nameOverride);
+        Time.time = 3f;
+        shoggoth.GetComponent<FTN.ShoggothEmission>().ManagedUpdate();
+        Assert.Equal(FTN.ShoggothEmission.Colour(3f), shoggoth.StatsLayer.EmissionColor);
+        Assert.NotEqual(FTN.ShoggothEmission.Colour(0f), shoggoth.StatsLayer.EmissionColor);
+
+        krampus.ClearAppearanceBehaviours();
+        Assert.False(krampus.RenderInfo.forceEmissivePortrait);
+        Assert.Equal(GameColors.Instance.glowSeafoam, krampus.StatsLayer.EmissionColor);
+    }
+
+    [Fact]
+    public void BoggartOutsideBattleShowsItsDisguiseWithAQuestionMark()
+    {
+        Game.Battle();
+        if (CardLoader.GetCardByName("Squirrel") == null)
+            CardLoader.AllData.Add(new CardInfo { name = "Squirrel", displayedName = "Squirrel", baseHealth = 1, tribes = { Tribe.Squirrel } });
+        var shown = new GameObject("Shown").AddComponent<SelectableCard>();
+        shown.SetInfo(CardLoader.GetCardByName("FTN_Boggart"));
+        Assert.Equal("Squirrel?", shown.RenderInfo.nameOverride);
+        Assert.Equal("Squirrel", shown.RenderInfo.baseInfo.name);
+        Assert.Equal(1, shown.RenderInfo.health);
+        shown.ClearAppearanceBehaviours();
+        Assert.Null(shown.RenderInfo.nameOverride);
+    }
+
+    [Fact]
+    public void FriendIsWhiteOnItsOwnCardbackAndItsDisplayKeepsWhiteText()
+    {
+        Game.Battle();
+        PlayableCard friend = Spawn("FTN_Friend");
+        Assert.NotNull(friend.RenderInfo.baseTextureOverride);
+        Assert.Equal(Color.white, friend.RenderInfo.nameTextColor);
+        Assert.Equal(Color.white, friend.StatsLayer.EmissionColor);
+        Assert.True(friend.RenderInfo.forceEmissivePortrait);
+
+        var display = new GameObject("Display").AddComponent<CardDisplayer3D>();
+        var info = new CardRenderInfo { baseInfo = friend.Info, health = 1, attackTextColor = GameColors.Instance.darkBlue };
+        display.SetTextColors(info);
+        var text = Traverse.Create(display);
+        Assert.Equal(Color.white, text.Field<TextMeshPro>("nameText").Value.color);
+        Assert.Equal(GameColors.Instance.brightBlue, text.Field<TextMeshPro>("attackText").Value.color);
+        Assert.Equal(GameColors.Instance.fuschia, text.Field<TextMeshPro>("healthText").Value.color);
+
+        display.SetTextColors(new CardRenderInfo { baseInfo = CardLoader.GetCardByName("FTN_Shoggoth") });
+        Assert.Equal(Color.black, text.Field<TextMeshPro>("nameText").Value.color);
+    }
+
+    [Fact]
+    public void FiredrakeBuerAndShoggothWearTheirOwnCardbacks()
+    {
+        Game.Battle();
+        Assert.NotNull(Spawn("FTN_Firedrake").RenderInfo.baseTextureOverride);
+        Assert.NotNull(Spawn("FTN_Buer").RenderInfo.baseTextureOverride);
+        PlayableCard shoggoth = Spawn("FTN_Shoggoth");
+        Assert.NotNull(shoggoth.cardback);
+        shoggoth.ClearAppearanceBehaviours();
+        Assert.Null(shoggoth.cardback);
+        Assert.Null(Spawn("FTN_Krampus").cardback);
+    }
+
+    [Fact]
+    public void StitchesMarkTransferVictimsRareOrCommon()
+    {
+        Game.Battle();
+        var field = AccessTools.Field(typeof(FTN.StitchedSigils), "rare");
+        var rare = (Texture)field.GetValue(null);
+        var common = (Texture)AccessTools.Field(typeof(FTN.StitchedSigils), "common").GetValue(null);
+        Assert.NotNull(rare);
+        List<CardInfo> cards = CardManager.AllCardsCopy;
+        Assert.Single(cards.First(c => c.name == "FTN_Shoggoth").Decals, d => d == rare);
+        Assert.DoesNotContain(common, cards.First(c => c.name == "FTN_Shoggoth").Decals);
+        CardInfo plain = cards.FirstOrDefault(c => c.GetExtendedProperty("BannedSigilTransferVictim") != null
+            && c.GetExtendedProperty("HideSigilStitches") == null && !c.appearanceBehaviour.Contains(CardAppearanceBehaviour.Appearance.RareCardBackground));
+        if (plain != null) Assert.Contains(common, plain.Decals);
+        Assert.All(cards.Where(c => c.GetExtendedProperty("BannedSigilTransferVictim") == null), c => Assert.DoesNotContain(rare, c.Decals));
+    }
+
+    [Fact]
+    public void TotemPoleIsCarvedFromTheCollectedHeadsAndRecarvedWhenOneIsAdded()
+    {
+        Game.Battle();
+        PlayableCard pole = Spawn("FTN_TotemPole");
+        Assert.Same(FTN.TotemCarvings.Portrait(new string[3]), pole.RenderInfo.portraitOverride);
+        Assert.Same(FTN.TotemCarvings.Icon(null), pole.RenderInfo.overriddenAbilityIcons[FTN.TotemCarvings.Totemic]);
+
+        RunState.Run.totemTops.Add(Tribe.Canine);
+        pole.GetComponent<FTN.TotemPoleAppearance>().ManagedUpdate();
+        Assert.Same(FTN.TotemCarvings.Portrait(new[] { "Canine", null, null }), pole.RenderInfo.portraitOverride);
+        Assert.Same(FTN.TotemCarvings.Icon("Canine"), pole.RenderInfo.overriddenAbilityIcons[FTN.TotemCarvings.Totemic]);
+        Assert.NotSame(FTN.TotemCarvings.Portrait(new string[3]), pole.RenderInfo.portraitOverride);
+    }
+
+    [Fact]
+    public void SecretTreeGlowsUntilItsEggIsTaken()
+    {
+        Game.Battle();
+        PlayableCard tree = Spawn("FTN_Tree");
+        Assert.True(tree.RenderInfo.forceEmissivePortrait);
+        tree.ClearAppearanceBehaviours();
+        Assert.False(tree.RenderInfo.forceEmissivePortrait);
+    }
+
+    [Fact]
+    public void TekeliLiWrithesItsNameplateOnLiveCardsOnly()
+    {
+        Game.Battle();
+        var go = new GameObject("Live");
+        go.AddComponent<RenderLiveStatsLayer>();
+        PlayableCard live = go.AddComponent<PlayableCard>();
+        live.SetInfo(CardLoader.GetCardByName("FTN_Shoggoth"));
+        PlayableCard still = Spawn("FTN_Shoggoth");
+        Assert.Null(live.RenderInfo.nameOverride);
+        Time.time = 100f;
+        live.GetComponent<FTN.TekeliLiName>().ManagedUpdate();
+        still.GetComponent<FTN.TekeliLiName>().ManagedUpdate();
+        Assert.NotNull(live.RenderInfo.nameOverride);
+        Assert.Null(still.RenderInfo.nameOverride);
+        live.ClearAppearanceBehaviours();
+        Assert.Null(live.RenderInfo.nameOverride);
+    }
+}
