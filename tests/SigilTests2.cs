@@ -67,4 +67,75 @@ public class SigilTests2
         Assert.Equal(1, theirs.Status.damageTaken);
         Assert.Equal(0, mine.Status.damageTaken);
     }
+
+    [Fact]
+    public void DarkDependentPerishesWhenABurningCreatureComesOnTheBoard()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard dorcha = With("FTN_Buer", board.playerSlots[0], FTN.DarkDependent.ability);
+        Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(true));
+        Assert.False(dorcha.Dead);
+        With("FTN_Friend", board.opponentSlots[2], NevernamedsSigils.Burning.ability);
+        Assert.True(dorcha.Dead);
+    }
+
+    [Fact]
+    public void EmpowerGrueGivesTheGrueOneMoreStrikeWhileACarrierLives()
+    {
+        BoardManager board = Game.Battle();
+        CardInfo info = CardLoader.GetCardByName("FTN_Friend");
+        info.name = FTN.EmpowerGrue.Grue;
+        PlayableCard grue = PlayableCard.Spawn(info);
+        Game.Run(board.ResolveCardOnBoard(grue, board.playerSlots[0]));
+        Assert.Single(grue.GetOpposingSlots());
+        PlayableCard dorcha = Game.Play("FTN_FearDorcha", board.playerSlots[2]);
+        Game.Play("FTN_FearDorcha", board.playerSlots[3]);
+        Assert.Equal(new[] { board.opponentSlots[0], board.opponentSlots[0] }, grue.GetOpposingSlots());
+        Game.Play("FTN_FearDorcha", board.opponentSlots[1]);
+        Assert.Equal(2, grue.GetOpposingSlots().Count);
+    }
+
+    [Fact]
+    public void UmibozuEarnsAStrikeForEachAttackOverItWhileFaceDown()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard umibozu = Game.Play("FTN_Umibozu", board.playerSlots[0]);
+        Game.Play("FTN_Friend", board.opponentSlots[0]);
+        Game.Run(Singleton<TurnManager>.Instance.DoCombatPhase(false));
+        Assert.Single(umibozu.GetOpposingSlots());
+        umibozu.SetFaceDown(true);
+        Game.Run(Singleton<TurnManager>.Instance.DoCombatPhase(false));
+        Assert.Equal(2, umibozu.GetOpposingSlots().Count);
+    }
+
+    [Fact]
+    public void CauldronCooksItsSacrificesIntoABeastAtItsOwnersTurnEnd()
+    {
+        BoardManager board = Game.Battle();
+        Game.Play("FTN_Gryla", board.playerSlots[0]);
+        PlayableCard a = With("FTN_Friend", board.playerSlots[1], Ability.Flying), b = Game.Play("FTN_Buer", board.playerSlots[2]);
+        a.Info.tribes.Add(Tribe.Canine);
+        Game.Run(a.Sacrifice());
+        Game.Run(b.Sacrifice());
+        Assert.True(a.Dead && b.Dead);
+        Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(false));
+        Assert.Empty(PlayerHand.Instance.CardsInHand);
+        Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(true));
+        PlayableCard beast = Assert.Single(PlayerHand.Instance.CardsInHand);
+        Assert.Equal((FTN.Cauldron.BeastName, 6, 8), (beast.Info.name, beast.Info.Attack, beast.Info.Health));
+        Assert.Equal(new[] { Ability.Flying, FTN.Wheel.ability }, beast.Info.Abilities);
+        Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(true));
+        Assert.Single(PlayerHand.Instance.CardsInHand);
+    }
+
+    [Fact]
+    public void CauldronTakesNoSacrificialOrOpposingSacrifices()
+    {
+        BoardManager board = Game.Battle();
+        Game.Play("FTN_Gryla", board.playerSlots[0]);
+        Game.Run(With("FTN_Friend", board.playerSlots[1], Ability.Sacrificial).Sacrifice());
+        Game.Run(With("FTN_Friend", board.opponentSlots[1]).Sacrifice());
+        Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(true));
+        Assert.Empty(PlayerHand.Instance.CardsInHand);
+    }
 }
