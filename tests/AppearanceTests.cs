@@ -24,6 +24,7 @@ public class AppearanceTests
         shoggoth.GetComponent<FTN.ShoggothEmission>().ManagedUpdate();
         Assert.Equal(FTN.ShoggothEmission.Colour(3f), shoggoth.StatsLayer.EmissionColor);
         Assert.NotEqual(FTN.ShoggothEmission.Colour(0f), shoggoth.StatsLayer.EmissionColor);
+        Time.time = 0f;
 
         krampus.ClearAppearanceBehaviours();
         Assert.False(krampus.RenderInfo.forceEmissivePortrait);
@@ -135,6 +136,7 @@ public class AppearanceTests
         Time.time = 100f;
         live.GetComponent<FTN.TekeliLiName>().ManagedUpdate();
         still.GetComponent<FTN.TekeliLiName>().ManagedUpdate();
+        Time.time = 0f;
         Assert.NotNull(live.RenderInfo.nameOverride);
         Assert.Null(still.RenderInfo.nameOverride);
         live.ClearAppearanceBehaviours();
