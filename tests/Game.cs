@@ -44,6 +44,8 @@ internal static class Game
         new GameObject("Spawner").AddComponent<CardSpawner>();
         new GameObject("Piles").AddComponent<CardDrawPiles3D>();
         new GameObject("View").AddComponent<ViewManager>();
+        new GameObject("Table").AddComponent<TableVisualEffectsManager>();
+        new GameObject("Text").AddComponent<TextDisplayer>();
         RunState.Run = new RunState();
         return board;
     }

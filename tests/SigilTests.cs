@@ -176,4 +176,98 @@ public class SigilTests
         beast.GetComponent<FTN.FullBelly>().ManagedUpdate();
         Assert.Equal((attack + 2, health + 4), (beast.Attack, beast.MaxHealth));
     }
+
+    [Fact]
+    public void GrowUpRollsAnEvolutionSharingATribeAndKeepsAnExistingTimer()
+    {
+        BoardManager board = Game.Battle();
+        CardInfo wolf = (CardInfo)CardLoader.GetCardByName("FTN_Lycan").Clone();
+        wolf.metaCategories.Add(CardMetaCategory.ChoiceNode);
+        CardLoader.AllData.Add(wolf);
+        try
+        {
+            PlayableCard pup = Play("FTN_Werepup", board.playerSlots[0], FTN.GrowUp.ability);
+            Assert.True(pup.Info.tribes.Any(pup.Info.evolveParams.evolution.IsOfTribe));
+            Assert.NotEqual("FTN_Werepup", pup.Info.evolveParams.evolution.name);
+            Assert.Equal(1, pup.Info.evolveParams.turnsToEvolve);
+        }
+        finally { CardLoader.AllData.Remove(wolf); }
+    }
+
+    [Fact]
+    public void ChiGathersEachUpkeepUpToFourThenPowersurgeStrikesEveryFoeAndSpendsIt()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard byakko = Game.Play("FTN_Byakko", board.playerSlots[0]);
+        PlayableCard a = Game.Play("FTN_Wall", board.opponentSlots[1]), b = Game.Play("FTN_Wall", board.opponentSlots[3]);
+        for (int i = 0; i < 5; i++) Game.Run(Turns.DoUpkeepPhase(true));
+        Assert.Equal(4, byakko.Attack);
+        var surge = byakko.GetComponent<FTN.Powersurge>();
+        Assert.True(byakko.HasAbility(FTN.Powersurge.ability) && surge.CanActivate());
+        Game.Run(surge.Activate());
+        Assert.Equal((4, 4), (a.Status.damageTaken, b.Status.damageTaken));
+        Assert.Equal(0, byakko.Attack);
+        Assert.False(byakko.HasAbility(FTN.Powersurge.ability));
+        Assert.False(surge.CanActivate());
+    }
+
+    [Fact]
+    public void StoneborneIsPaidOnlyWithTerrainAndTakesTheFormOfTheStoneSacrificed()
+    {
+        BoardManager board = Game.Battle();
+        CardInfo info = CardLoader.GetCardByName("FTN_Gargoyle");
+        info.SetExtendedProperty("StoneborneFromFTN_Wall", "FTN_GargoyleGold");
+        PlayableCard gargoyle = PlayableCard.Spawn(info);
+        PlayableCard beast = Game.Play("FTN_Lycan", board.playerSlots[1]);
+        Assert.False(gargoyle.CanPlay());
+        PlayableCard wall = Game.Play("FTN_Wall", board.playerSlots[0]);
+        Assert.True(gargoyle.CanPlay());
+        board.CurrentSacrificeDemandingCard = gargoyle;
+        Assert.False(beast.CanBeSacrificed);
+        Assert.True(wall.CanBeSacrificed);
+        Game.Run(wall.Sacrifice());
+        Game.Run(board.ResolveCardOnBoard(gargoyle, board.playerSlots[0]));
+        Assert.Equal("FTN_GargoyleGold", gargoyle.Info.name);
+    }
+
+    [Fact]
+    public void MomentumCountsSpacesMovedAndResetsAfterATurnStandingStill()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard fox = Game.Play("FTN_Teumessian", board.playerSlots[0]);
+        var momentum = fox.GetComponent<FTN.Momentum>();
+        momentum.ManagedUpdate();
+        Game.Run(board.AssignCardToSlot(fox, board.playerSlots[2]));
+        momentum.ManagedUpdate();
+        Game.Run(Turns.DoUpkeepPhase(true));
+        Assert.Equal(2, momentum.GetStatValues()[0]);
+        Game.Run(Turns.DoUpkeepPhase(true));
+        Assert.Equal(0, momentum.GetStatValues()[0]);
+    }
+
+    [Fact]
+    public void PearlSpewerGrowsPearlsWhenHurtAndSpillsThemIntoTheHandOnDeath()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard clam = Game.Play("FTN_GiantSpaceClam", board.playerSlots[0]);
+        for (int i = 0; i < 4; i++) Game.Run(clam.TakeDamage(1, null));
+        Assert.Empty(Singleton<PlayerHand>.Instance.CardsInHand);
+        Game.Run(clam.Die(false));
+        var pearls = Singleton<PlayerHand>.Instance.CardsInHand;
+        Assert.Equal(new[] { "FTN_VoidPearl", "FTN_VoidPearl", "FTN_VoidPearl" }, pearls.Select(p => p.Info.name));
+        Assert.Equal(new[] { 3, 2, 1 }, pearls.Select(p => p.Info.Mods.Sum(m => m.healthAdjustment)));
+    }
+
+    [Fact]
+    public void LabyrinthTurnsTheBoardClockwiseAndItsBearerSparesItsOwner()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard minotaur = Game.Play("FTN_Minotaur", board.opponentSlots[3]);
+        PlayableCard mine = Game.Play("FTN_Lycan", board.playerSlots[0]);
+        Game.Run(Turns.DoUpkeepPhase(false));
+        Assert.Equal((board.playerSlots[3], board.opponentSlots[0]), (minotaur.Slot, mine.Slot));
+        Assert.False(minotaur.OpponentCard);
+        Game.Run(Turns.CombatPhaseManager.SlotAttackSequence(minotaur.Slot));
+        Assert.Equal(0, Turns.CombatPhaseManager.DamageDealtThisPhase);
+    }
 }
