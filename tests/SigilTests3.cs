@@ -97,7 +97,7 @@ public class SigilTests3
     static CardInfo Costing(string name, int blood, int attack = 0, int health = 3) { CardInfo c = Card(name, attack, health); c.cost = blood; return c; }
     static CardInfo GameCard(string name)
     {
-        if (CardLoader.GetCardByName(name) == null) { CardInfo c = Card(name, 0, 1); c.tribes.Add(Tribe.Squirrel); CardLoader.AllData.Add(c); }
+        if (CardLoader.GetCardByName(name) == null) { CardInfo c = Card(name, 0, 1); if (name == "Squirrel") c.tribes.Add(Tribe.Squirrel); CardLoader.AllData.Add(c); }
         return CardLoader.GetCardByName(name);
     }
     static CardDrawPiles3D Piles => (CardDrawPiles3D)Singleton<CardDrawPiles>.Instance;
@@ -180,6 +180,17 @@ public class SigilTests3
         Assert.Equal((3, 4), (host.Attack, host.Health));
         Assert.True(host.HasAbility(Ability.Flying));
         Assert.Equal(new[] { host }, RunState.Run.playerDeck.Cards);
+    }
+
+    [Fact]
+    public void MergeWithAnyCardOffersTheHostPairedWithEachEligibleCardSorted()
+    {
+        Game.Battle();
+        CardInfo host = Merger(), rare = Card("Rare"); rare.onePerDeck = true;
+        foreach (CardInfo c in new[] { host, Card("B"), Card("A"), rare }) RunState.Run.playerDeck.AddCard(c);
+        var slot = new UnityEngine.GameObject("Slot").AddComponent<SelectCardFromDeckSlot>();
+        new UnityEngine.GameObject("Merge").AddComponent<DuplicateMergeSequencer>().OnSlotSelected(slot);
+        Assert.Equal(new[] { "Host", "A", "Host", "B" }, slot.offered.Select(c => c.name));
     }
 
     [Fact]
