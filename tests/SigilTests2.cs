@@ -138,4 +138,79 @@ public class SigilTests2
         Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(true));
         Assert.Empty(PlayerHand.Instance.CardsInHand);
     }
+
+    static PlayableCard InHand(string name)
+    {
+        CardInfo info = CardLoader.GetCardByName(name == "Smoke" ? "FTN_Friend" : name);
+        info.name = name;
+        PlayableCard card = PlayableCard.Spawn(info);
+        PlayerHand.Instance.CardsInHand.Add(card);
+        return card;
+    }
+
+    [Fact]
+    public void SmokeCostIsPaidFromHandWhenNoFuelBurnsOnTheBoard()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard smoke = InHand("Smoke"), dorcha = InHand("FTN_FearDorcha");
+        Assert.True(InscryptionAPI.CardCosts.CardCostManager.CanPay(dorcha));
+        Game.Run(InscryptionAPI.CardCosts.CardCostManager.Pay(dorcha));
+        Assert.Equal(new[] { dorcha }, PlayerHand.Instance.CardsInHand);
+        Assert.Null(smoke.Slot);
+    }
+
+    [Fact]
+    public void SmokeCostDousesABurningFoeFirstSoTheDorchaSurvives()
+    {
+        BoardManager board = Game.Battle();
+        InHand("Smoke");
+        PlayableCard fire = With("FTN_Friend", board.opponentSlots[1], NevernamedsSigils.Burning.ability);
+        PlayableCard dorcha = PlayableCard.Spawn(CardLoader.GetCardByName("FTN_FearDorcha"));
+        Game.Run(board.ResolveCardOnBoard(dorcha, board.playerSlots[0]));
+        Assert.False(dorcha.Dead);
+        Game.Run(InscryptionAPI.CardCosts.CardCostManager.Pay(dorcha));
+        Assert.False(fire.HasAbility(NevernamedsSigils.Burning.ability));
+        Assert.Single(PlayerHand.Instance.CardsInHand);
+        Assert.False(dorcha.Dead);
+    }
+
+    [Fact]
+    public void SmokeCostBurnsTheSmokeCardThePlayerPicksOnTheBoard()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard a = With("FTN_Friend", board.playerSlots[1]), b = With("FTN_Friend", board.playerSlots[2]);
+        a.Info.name = b.Info.name = "Smoke";
+        PlayableCard dorcha = InHand("FTN_FearDorcha");
+        board.playerTarget = board.playerSlots[2];
+        Game.Run(InscryptionAPI.CardCosts.CardCostManager.Pay(dorcha));
+        Assert.Equal((false, true), (a.Dead, b.Dead));
+    }
+
+    [Fact]
+    public void SmokeCostUnpaidGivesASmokeHintOnClick()
+    {
+        Game.Battle();
+        TextDisplayer text = new UnityEngine.GameObject("Text").AddComponent<TextDisplayer>();
+        PlayableCard dorcha = InHand("FTN_FearDorcha");
+        Assert.False(InscryptionAPI.CardCosts.CardCostManager.CanPay(dorcha));
+        HintsHandler.OnNonplayableCardClicked(dorcha);
+        Assert.Contains(text.messages, m => m.Contains("smoke") || m.Contains("Fear Dorcha"));
+    }
+
+    [Fact]
+    public void SpilledBloodShowsEverySacrificeOfTheBattle()
+    {
+        BoardManager board = Game.Battle();
+        Game.Run(Singleton<TurnManager>.Instance.SetupPhase(null));
+        PlayableCard horns = Game.Play("FTN_SixHorns", board.playerSlots[0]);
+        PlayableCard plain = Game.Play("FTN_Friend", board.playerSlots[3]);
+        Game.Run(Game.Play("FTN_Friend", board.playerSlots[1]).Sacrifice());
+        board.SacrificesMadeThisTurn = 0;
+        Game.Run(Game.Play("FTN_Friend", board.playerSlots[2]).Sacrifice());
+        SacrificesThisTurn Stat(PlayableCard c) => c.GetComponent<SacrificesThisTurn>() ?? c.gameObject.AddComponent<SacrificesThisTurn>();
+        Assert.Equal(2, Stat(horns).GetStatValues()[0]);
+        Assert.Equal(1, Stat(plain).GetStatValues()[0]);
+        Game.Run(Singleton<TurnManager>.Instance.SetupPhase(null));
+        Assert.Equal(0, Stat(horns).GetStatValues()[0]);
+    }
 }
