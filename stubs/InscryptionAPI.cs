@@ -1,7 +1,7 @@
 // Stand-in for the community API (library stand-in): managers that really register the abilities,
 // special abilities, appearances, stat icons, costs and cards they are given and hand out ids
 // through GuidManager, the card extension helpers, the texture and sound loaders, and modded save
-// data. Only the members this mod calls.
+// data, and the community patch's Part 1 cost textures. Only the members this mod calls.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -460,6 +460,27 @@ namespace InscryptionAPI.TalkingCards
             SpecialTriggeredAbility talking = SpecialTriggeredAbilityManager.Add("cyantist.inscryption.api", "TalkingCard", typeof(TalkingCardBehaviour)).Id;
             CardInfo card = CardManager.Base(faceData.CardName);
             if (card != null && !card.specialAbilities.Contains(talking)) card.specialAbilities.Add(talking);
+        }
+    }
+}
+
+namespace InscryptionCommunityPatch.Card
+{
+    using System.Collections.Generic;
+    using System.Runtime.CompilerServices;
+    using DiskCardGame;
+    using UnityEngine;
+
+    // One cost texture per cost the card has, in the order gems, energy, bones, blood.
+    public static class Part1CardCostRender
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<Texture2D> CostTextures(CardInfo cardInfo, PlayableCard playableCard, int bloodCost, int bonesCost, int energyCost, List<GemType> gemsCost)
+        {
+            var textures = new List<Texture2D>();
+            foreach (int amount in new[] { gemsCost != null && gemsCost.Count > 0 ? 1 : 0, energyCost, bonesCost, bloodCost })
+                if (amount > 0) textures.Add(new Texture2D(64, 28));
+            return textures;
         }
     }
 }

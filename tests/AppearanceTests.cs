@@ -142,4 +142,17 @@ public class AppearanceTests
         live.ClearAppearanceBehaviours();
         Assert.Null(live.RenderInfo.nameOverride);
     }
+
+    [Fact]
+    public void FriendsThreeBloodCostShowsItsOwnTexture()
+    {
+        Game.Battle();
+        CardInfo friend = CardLoader.GetCardByName("FTN_Friend");
+        var own = InscryptionCommunityPatch.Card.Part1CardCostRender.CostTextures(friend, null, 3, 2, 0, null);
+        var blood = AccessTools.Field(AccessTools.TypeByName("FTN.FriendBloodCost"), "texture").GetValue(null);
+        Assert.NotNull(blood);
+        Assert.Equal(new object[] { false, true }, own.Select(t => (object)(t == blood)));
+        Assert.DoesNotContain(blood, InscryptionCommunityPatch.Card.Part1CardCostRender.CostTextures(CardLoader.GetCardByName("FTN_Shoggoth"), null, 3, 2, 0, null));
+        Assert.DoesNotContain(blood, InscryptionCommunityPatch.Card.Part1CardCostRender.CostTextures(friend, null, 2, 0, 0, null));
+    }
 }

@@ -246,4 +246,51 @@ public class RunTests
         Assert.Same(card, board.playerSlots[0].Card);
         Assert.False(card.Dead);
     }
+
+    [Theory]
+    [InlineData(true, false, true)]
+    [InlineData(true, true, false)]
+    [InlineData(false, false, false)]
+    public void KrampusHidesAmongRaresOnlyOutsideKrampusnachtAndWhileElusivesAreOn(bool enabled, bool krampusnacht, bool offered)
+    {
+        Game.Battle();
+        FTN.FTNConfig.ElusiveRareOdds.Value = 1;
+        FTN.FTNConfig.EnableElusiveRares.Value = enabled;
+        FTN.FTNConfig.KrampusAllYear.Value = krampusnacht;
+        try
+        {
+            Assert.Equal(offered, new Part1RareChoiceGenerator().GenerateChoices(3).Exists(c => c.CardInfo.name == "FTN_Krampus"));
+        }
+        finally { FTN.FTNConfig.ElusiveRareOdds.Value = 0; FTN.FTNConfig.EnableElusiveRares.Value = true; FTN.FTNConfig.KrampusAllYear.Value = false; }
+    }
+
+    [Fact]
+    public void FriendBattleOpensAnEncounterThatHadNoTurnPlan()
+    {
+        Game.Battle(); EndSecret();
+        var encounter = new EncounterData { opponentTurnPlan = null };
+        FTN.SecretBattle.PlayOnFirstTurn(encounter, "FTN_Friend");
+        Assert.Equal("FTN_Friend", encounter.opponentTurnPlan.Single().Single().name);
+    }
+
+    [Fact]
+    public void TotemPoleRegivesOnlyStackableSigilsAndNothingWithoutTotemic()
+    {
+        BoardManager board = Game.Battle();
+        RunState.Run.totemTops.Add(Tribe.Canine);
+        CardInfo dog = (CardInfo)CardLoader.GetCardByName("FTN_Shoggoth").Clone();
+        dog.tribes.Add(Tribe.Canine);
+        dog.abilities.Add(FTN.Bloodseeker.ability);
+        PlayableCard pole = Game.Play("FTN_TotemPole", board.playerSlots[0]);
+        pole.AddTemporaryMod(new CardModificationInfo(FTN.Bloodseeker.ability));
+        PlayableCard ally = PlayableCard.Spawn(dog);
+        Game.Run(board.ResolveCardOnBoard(ally, board.playerSlots[1]));
+        Assert.Empty(ally.TemporaryMods);
+
+        pole.AddTemporaryMod(new CardModificationInfo { negateAbilities = { FTN.TotemCarvings.Totemic } });
+        pole.AddTemporaryMod(new CardModificationInfo(FTN.DarkDependent.ability));
+        PlayableCard late = PlayableCard.Spawn((CardInfo)dog.Clone());
+        Game.Run(board.ResolveCardOnBoard(late, board.playerSlots[2]));
+        Assert.DoesNotContain(FTN.DarkDependent.ability, late.AllAbilities());
+    }
 }
