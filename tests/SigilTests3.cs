@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using DiskCardGame;
 using Xunit;
@@ -321,5 +322,22 @@ public class SigilTests3
         FTN.Unknowable_CardName.Remember("WRITHING");
         shown.SetName("WRITHING");
         Assert.NotEqual(UnityEngine.Vector3.zero, text.textInfo.meshInfo[0].vertices[0]);
+    }
+
+    [Fact]
+    public void RearmTrapKilledByAFoeIsSetAgainOnceItsSlotIsEmpty()
+    {
+        BoardManager board = Game.Battle();
+        GameCard("Trap");
+        PlayableCard trap = Game.Play("FTN_RearmingTrap", board.playerSlots[1]);
+        PlayableCard foe = Game.Play("FTN_Lycan", board.opponentSlots[1]);
+        var rearm = trap.GetComponent<FTN.RearmTrap>();
+        Assert.False(rearm.RespondsToDie(true, foe) || rearm.RespondsToDie(false, null) || rearm.RespondsToDie(false, trap));
+        Assert.True(rearm.RespondsToDie(false, foe));
+        IEnumerator death = rearm.OnDie(false, foe);
+        death.MoveNext();
+        trap.UnassignFromSlot();
+        Game.Run(death);
+        Assert.Equal("Trap", board.playerSlots[1].Card?.Info.name);
     }
 }
