@@ -24,12 +24,14 @@ public class SpecialCardTests
     }
 
     [Theory]
-    [InlineData(false, 3)]
-    [InlineData(true, 4)]
-    public void FaceUpMiasmaAcrossTheBoardTakesOneAttack(bool faceDown, int attack)
+    [InlineData(false, false, 3)]
+    [InlineData(true, false, 4)]
+    [InlineData(false, true, 4)]
+    public void FaceUpMiasmaAcrossTheBoardTakesOneAttack(bool faceDown, bool tinkerer, int attack)
     {
         BoardManager board = Game.Battle();
         PlayableCard minotaur = Game.Play("FTN_Minotaur", board.playerSlots[0]);
+        if (tinkerer) minotaur.AddTemporaryMod(new CardModificationInfo(Ability.MadTinkerer));
         Game.Play("FTN_Miasma", board.opponentSlots[2]).SetFaceDown(faceDown);
         Assert.Equal(attack, minotaur.Attack);
     }
@@ -68,6 +70,39 @@ public class SpecialCardTests
         Assert.True(first.HasAbility(burning));
         Assert.True(later.HasAbility(burning));
         Assert.False(own.HasAbility(burning));
+    }
+
+    [Theory]
+    [InlineData(false, true)]
+    [InlineData(true, false)]
+    public void InfernoIgnitesOnlyOnItsOwnSideUpkeep(bool playerUpkeep, bool ignited)
+    {
+        BoardManager board = Game.Battle();
+        Put(With("FTN_Raze", Inferno.ability), board.opponentSlots[0]);
+        PlayableCard foe = PlayableCard.Spawn(CardLoader.GetCardByName("FTN_Raze"));
+        Game.Run(board.AssignCardToSlot(foe, board.playerSlots[2], resolveTriggers: false));
+        Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(playerUpkeep));
+        Util.TryFindAbility("Burning", out Ability burning);
+        Assert.Equal(ignited, foe.HasAbility(burning));
+    }
+
+    [Fact]
+    public void OmenCrossingOverMarksTheCardNowOpposite()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard foe = Game.Play("FTN_Raze", board.playerSlots[1]);
+        PlayableCard omen = Put(With("FTN_Raze", Omen.ability), board.playerSlots[3]);
+        Game.Run(board.AssignCardToSlot(omen, board.opponentSlots[1]));
+        Assert.NotNull(foe.GetComponent<DoomMark>());
+    }
+
+    [Fact]
+    public void HollowHuntStopsAfterThreeTenants()
+    {
+        BoardManager board = Game.Battle(5);
+        Put(With("FTN_Raze", HollowHunt.ability, "FTN_Tenants", "FTN_Wickerthings"), board.playerSlots[0]);
+        for (int i = 0; i < 4; i++) Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(true));
+        Assert.Equal(3, board.CardsOnBoard.Count(c => c.Info.name == "FTN_Wickerthings"));
     }
 
     [Fact]
