@@ -155,4 +155,30 @@ public class AppearanceTests
         Assert.DoesNotContain(blood, InscryptionCommunityPatch.Card.Part1CardCostRender.CostTextures(CardLoader.GetCardByName("FTN_Shoggoth"), null, 3, 2, 0, null));
         Assert.DoesNotContain(blood, InscryptionCommunityPatch.Card.Part1CardCostRender.CostTextures(friend, null, 2, 0, 0, null));
     }
+
+    [Fact]
+    public void AbsorbedSigilsCircleTheCardAsHiddenIconsUntilTheSigilIsGone()
+    {
+        Game.Battle();
+        PlayableCard shoggoth = Spawn("FTN_Shoggoth");
+        shoggoth.StatsLayer.gameObject.AddComponent<MeshRenderer>();
+        var memory = FTN.AbsorbedSigils.For(shoggoth);
+        Assert.Same(memory, FTN.AbsorbedSigils.For(shoggoth));
+        Ability sigil = FTN.Bloodseeker.ability;
+        Assert.True(memory.CanFloat(sigil));
+        var mod = new CardModificationInfo(sigil);
+        shoggoth.AddTemporaryMod(mod);
+        shoggoth.Status.hiddenAbilities.Add(sigil);
+        memory.Add(sigil);
+        var icon = shoggoth.GetComponentsInChildren<AbilityIconInteractable>().Single();
+        Assert.Equal(sigil, icon.Ability);
+        Assert.False(memory.CanFloat(FTN.Unknowable.ability));
+
+        shoggoth.RemoveTemporaryMod(mod);
+        Time.time = 1f;
+        AccessTools.Method(typeof(FTN.AbsorbedSigils), "LateUpdate").Invoke(memory, null);
+        Time.time = 0f;
+        Assert.Empty(shoggoth.Status.hiddenAbilities);
+        Assert.DoesNotContain(shoggoth.GetComponentsInChildren<AbilityIconInteractable>(), c => c);
+    }
 }
