@@ -9,7 +9,7 @@ using UnityEngine;
 
 namespace DiskCardGame
 {
-    public enum Ability { None = 0, BoneDigger, DrawRandomCardOnDeath, Evolve, ExplodeOnDeath, Flying, MadTinkerer, SacrificesStable, Sacrificial, SkeletonStrafe, SplitStrike, Strafe, Submerge, NUM_ABILITIES }
+    public enum Ability { None = 0, BoneDigger, DrawRandomCardOnDeath, Evolve, ExplodeOnDeath, Flying, MadTinkerer, SacrificesStable, Sacrificial, SkeletonStrafe, SplitStrike, Strafe, Submerge = 13, NUM_ABILITIES }
     public enum SpecialTriggeredAbility { None = 0, SacrificesThisTurn, NUM_ABILITIES }
     public enum SpecialStatIcon { None = 0, SacrificesThisTurn, NUM_ICONS }
     public enum Tribe { None = 0, Bird, Canine, Hooved, Insect, Reptile, Squirrel, NUM_TRIBES }

@@ -213,4 +213,56 @@ public class SigilTests2
         Game.Run(Singleton<TurnManager>.Instance.SetupPhase(null));
         Assert.Equal(0, Stat(horns).GetStatValues()[0]);
     }
+
+    [Fact]
+    public void SmotherFogsThePickedSlotSoItsCardNeitherStrikesNorIsStruckNorTriggers()
+    {
+        BoardManager board = Game.Battle();
+        FTN.Smother.Fog.Clear();
+        Game.Play("FTN_Miasma", board.playerSlots[0]);
+        PlayableCard buer = Game.Play("FTN_Buer", board.playerSlots[1]);
+        PlayableCard foe = With("FTN_Friend", board.opponentSlots[1], FTN.HellsTail.ability);
+        board.playerTarget = board.opponentSlots[1];
+        Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(true));
+        Assert.True(FTN.Smother.IsFogged(board.opponentSlots[1]));
+        Assert.False(foe.HasAbility(FTN.HellsTail.ability));
+        Game.Run(Singleton<TurnManager>.Instance.DoCombatPhase(true));
+        Game.Run(Singleton<TurnManager>.Instance.DoCombatPhase(false));
+        Game.Run(foe.TakeDamage(1, buer));
+        Assert.Equal((0, 3, 1), (buer.Status.damageTaken, Singleton<TurnManager>.Instance.CombatPhaseManager.DamageDealtThisPhase, foe.Status.damageTaken));
+        FTN.Smother.Fog.Clear();
+    }
+
+    [Fact]
+    public void SmotherDoesNothingWhenThePlayerPicksNoSlot()
+    {
+        BoardManager board = Game.Battle();
+        FTN.Smother.Fog.Clear();
+        Game.Play("FTN_Miasma", board.playerSlots[0]);
+        Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(true));
+        Assert.Empty(FTN.Smother.Fog);
+    }
+
+    [Fact]
+    public void DeepOneTakesTheBlowForASubmergedAllyAndStrikesBack()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard deepOne = Game.Play("FTN_DeepOne", board.playerSlots[0]);
+        PlayableCard umibozu = Game.Play("FTN_Umibozu", board.playerSlots[1]);
+        umibozu.SetFaceDown(true);
+        PlayableCard foe = With("FTN_Friend", board.opponentSlots[1]);
+        Game.Run(Singleton<TurnManager>.Instance.DoCombatPhase(false));
+        Assert.Equal((1, 0, 1, true), (deepOne.Status.damageTaken, umibozu.Status.damageTaken, foe.Status.damageTaken, umibozu.FaceDown));
+    }
+
+    [Fact]
+    public void DeepOneLetsAFaceUpAllyTakeItsOwnBlow()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard deepOne = Game.Play("FTN_DeepOne", board.playerSlots[0]);
+        PlayableCard umibozu = Game.Play("FTN_Umibozu", board.playerSlots[1]);
+        With("FTN_Friend", board.opponentSlots[1]);
+        Game.Run(Singleton<TurnManager>.Instance.DoCombatPhase(false));
+        Assert.Equal((0, 1), (deepOne.Status.damageTaken, umibozu.Status.damageTaken));
+    }
 }
