@@ -135,6 +135,17 @@ public class SpecialCardTests
     }
 
     [Theory]
+    [InlineData(false, 3)]
+    [InlineData(true, 0)]
+    public void HollowHuntReleasesUpToThreeTenantsWhenItDies(bool sacrifice, int tenants)
+    {
+        BoardManager board = Game.Battle(5);
+        PlayableCard hunt = Put(With("FTN_Raze", HollowHunt.ability, "FTN_Tenants", "FTN_Wickerthings"), board.playerSlots[0]);
+        Game.Run(hunt.Die(sacrifice));
+        Assert.Equal(tenants, board.CardsOnBoard.Count(c => c.Info.name == "FTN_Wickerthings"));
+    }
+
+    [Theory]
     [InlineData(1, 2)]
     [InlineData(0, 1)]
     public void ReprisalStrikesAgainOnlyOutsideItsOpposingSlot(int slot, int damage)
@@ -160,5 +171,16 @@ public class SpecialCardTests
         Game.Run(Game.Play("FTN_Wall", board.playerSlots[1]).Sacrifice());
         Assert.Equal(form, witness.Info.name);
         Assert.Equal(form, RunState.Run.playerDeck.Cards.Single().name);
+    }
+
+    [Fact]
+    public void WitnessWithoutAFormKeepsCounting()
+    {
+        BoardManager board = Game.Battle();
+        ModdedSaveManager.RunState.SetValue("FTN", "SixHorns_Witnessed", 5);
+        PlayableCard witness = Put(With("FTN_Raze", Witness.ability), board.playerSlots[0]);
+        Game.Run(Game.Play("FTN_Wall", board.playerSlots[1]).Sacrifice());
+        Assert.Equal("FTN_Raze", witness.Info.name);
+        Assert.Equal(6, ModdedSaveManager.RunState.GetValueAsInt("FTN", "SixHorns_Witnessed"));
     }
 }
