@@ -95,8 +95,10 @@ namespace DiskCardGame
     {
         public IEnumerator SpawnCardToHand(CardInfo info, float onDrawnTriggerDelay = 0f)
         {
-            Singleton<PlayerHand>.Instance.CardsInHand.Add(PlayableCard.Spawn(info));
+            PlayableCard card = PlayableCard.Spawn(info);
+            Singleton<PlayerHand>.Instance.CardsInHand.Add(card);
             yield return new WaitForSeconds(onDrawnTriggerDelay);
+            if (card.TriggerHandler.RespondsToTrigger(Trigger.Drawn)) yield return card.TriggerHandler.OnTrigger(Trigger.Drawn);
         }
     }
 
