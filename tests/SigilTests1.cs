@@ -29,9 +29,6 @@ public class SigilTests1
         return card;
     }
 
-    static PlayableCard Put(SpecialTriggeredAbility special, CardSlot slot) => Put(With(special), slot);
-
-
     [Fact]
     public void ShiftOnDrawWithNoCelestialsLeavesTheCard()
     {
