@@ -1,0 +1,106 @@
+using System.Linq;
+using DiskCardGame;
+using InscryptionAPI.Card;
+using Xunit;
+
+public class SigilTests1
+{
+    // A plain copy of a registered card carrying only the given special ability.
+    static CardInfo With(SpecialTriggeredAbility special, string from = "FTN_Werepup")
+    {
+        var info = (CardInfo)CardLoader.GetCardByName(from).Clone();
+        info.abilities.Clear();
+        info.specialAbilities.Clear();
+        info.specialAbilities.Add(special);
+        return info;
+    }
+
+    static CardInfo Plain(string from)
+    {
+        CardInfo info = With(FTN.Escape.ability, from);
+        info.specialAbilities.Clear();
+        return info;
+    }
+
+    static PlayableCard Put(CardInfo info, CardSlot slot)
+    {
+        var card = PlayableCard.Spawn(info, !slot.IsPlayerSlot);
+        Game.Run(Singleton<BoardManager>.Instance.ResolveCardOnBoard(card, slot));
+        return card;
+    }
+
+    [Fact]
+    public void ShiftOnDrawWithNoCelestialsLeavesTheCard()
+    {
+        Game.Battle();
+        Game.Run(Singleton<CardSpawner>.Instance.SpawnCardToHand(With(FTN.ShiftOnDraw.ability)));
+        Assert.Equal("FTN_Werepup", Singleton<PlayerHand>.Instance.CardsInHand[^1].Info.name);
+    }
+
+    [Fact]
+    public void LycanBiteRaisesACardItKilledOutrightButNotOneItNeverBit()
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard bite = Game.Play("FTN_Lycan", board.playerSlots[0]);
+        CardInfo weak = Plain("FTN_Wall");
+        weak.baseHealth = 1;
+        Game.Run(Put(Plain("FTN_Wall"), board.opponentSlots[1]).Die(false));
+        Assert.Single(board.CardsOnBoard);
+        Game.Run(Put(weak, board.opponentSlots[0]).TakeDamage(1, bite));
+        Assert.Equal("FTN_Werepup", board.playerSlots.Single(s => s.Card != null && s.Card != bite).Card.Info.name);
+    }
+
+    [Fact]
+    public void GrowUpWithoutATribeGetsNoEvolution()
+    {
+        BoardManager board = Game.Battle();
+        CardInfo pup = With(FTN.GrowUp.ability);
+        pup.tribes.Clear();
+        Assert.Null(Put(pup, board.playerSlots[0]).Info.evolveParams?.evolution);
+    }
+
+    [Fact]
+    public void DeadEndWaitsForItsOwnersTurnEnd()
+    {
+        BoardManager board = Game.Battle();
+        CardInfo minotaur = With(FTN.DeadEnd.ability);
+        minotaur.SetExtendedProperty("DeadEndOverride", "FTN_Wall");
+        Put(minotaur, board.playerSlots[0]);
+        Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(false));
+        Assert.Single(board.CardsOnBoard);
+    }
+
+    [Theory]
+    [InlineData(true, 3)]
+    [InlineData(false, 0)]
+    public void IgnoreSmotherLetsACardInTheFogStillAttack(bool ignores, int damage)
+    {
+        BoardManager board = Game.Battle();
+        FTN.Smother.Fog.Clear();
+        CardInfo smog = Plain("FTN_Wall");
+        smog.abilities.Add(FTN.Smother.ability);
+        Put(smog, board.opponentSlots[0]);
+        CardInfo striker = ignores ? With(FTN.IgnoreSmother.ability, "FTN_Lycan") : Plain("FTN_Lycan");
+        striker.baseAttack = 3;
+        Put(striker, board.playerSlots[1]);
+        Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(false));
+        Game.Run(Singleton<TurnManager>.Instance.DoCombatPhase(true));
+        FTN.Smother.Fog.Clear();
+        Assert.Equal(damage, Singleton<TurnManager>.Instance.CombatPhaseManager.DamageDealtThisPhase);
+    }
+
+    [Fact]
+    public void DoomMarkShortensAnExistingCountdownToTwoAndStampsAPaw()
+    {
+        BoardManager board = Game.Battle();
+        FTN.Util.TryFindAbility("Doomed", out Ability doomed);
+        PlayableCard wall = Game.Play("FTN_Wall", board.playerSlots[0]);
+        Assert.Equal("3", wall.Info.GetExtendedProperty("CustomDoomedDuration"));
+        wall.TriggerHandler.AddAbility(FTN.DoomMark.ability);
+        wall.GetComponent<FTN.DoomMark>().Stamp();
+        Assert.Equal("2", wall.Info.GetExtendedProperty("CustomDoomedDuration"));
+        Assert.True(wall.HasAbility(doomed));
+        Assert.Single(wall.Info.TempDecals);
+        Assert.True(wall.RenderInfo.overriddenAbilityIcons.ContainsKey(doomed));
+    }
+}
