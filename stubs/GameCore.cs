@@ -256,6 +256,8 @@ namespace DiskCardGame
 
     public partial class CardAnimationController : ManagedBehaviour
     {
+        // The card's animations play through the Animator beside it.
+        internal override void AwakeInternal() { if (GetComponent<Animator>() == null) gameObject.AddComponent<Animator>(); }
         public int transforms, negations, attacks;
         public void PlayTransformAnimation() => transforms++;
         public void StrongNegationEffect() => negations++;

@@ -265,4 +265,35 @@ public class SigilTests2
         Game.Run(Singleton<TurnManager>.Instance.DoCombatPhase(false));
         Assert.Equal((0, 1), (deepOne.Status.damageTaken, umibozu.Status.damageTaken));
     }
+
+    [Fact]
+    public void GoodFortuneLandsTheDamageDiceOnItsTopFaceBesideTheCarbuncle()
+    {
+        BoardManager board = Game.Battle();
+        UnityEngine.Random.rng = new System.Random(1);
+        Game.Play("FTN_Carbuncle", board.playerSlots[0]);
+        With("FTN_Buer", board.playerSlots[1], NevernamedsSigils.DamageDice.ability);
+        int dealt = 0;
+        for (int i = 0; i < 6; i++)
+        {
+            PlayableCard foe = With("FTN_Friend", board.opponentSlots[1]);
+            Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(true));
+            dealt += foe.Status.damageTaken;
+        }
+        Assert.Equal(36, dealt);
+    }
+
+    [Theory]
+    [InlineData(true, false)]
+    [InlineData(false, true)]
+    public void GoodFortuneSavesAnEndangeredCardOnlyOnTheCarbunclesSide(bool sameSide, bool dies)
+    {
+        BoardManager board = Game.Battle();
+        UnityEngine.Random.rng = new System.Random(1);
+        Game.Play("FTN_Carbuncle", sameSide ? board.playerSlots[0] : board.opponentSlots[0]);
+        PlayableCard card = With("FTN_Buer", board.playerSlots[1], NevernamedsSigils.Endangered.ability);
+        for (int i = 0; i < 20; i++)
+            Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(true));
+        Assert.Equal(dies, card.Dead);
+    }
 }
