@@ -181,4 +181,26 @@ public class AppearanceTests
         Assert.Empty(shoggoth.Status.hiddenAbilities);
         Assert.DoesNotContain(shoggoth.GetComponentsInChildren<AbilityIconInteractable>(), c => c);
     }
+
+    [Fact]
+    public void ParticlesCloneTheDeathEffectAndHoldCountStillIconsWhereAsked()
+    {
+        Game.Battle();
+        PlayableCard card = Spawn("FTN_Firedrake");
+        Assert.Null(FTN.Particles.Create(card, new Texture2D(4, 4), 0.1f, 3));
+        var death = new GameObject("Death");
+        death.AddComponent<ParticleSystem>();
+        death.AddComponent<ParticleSystemRenderer>();
+        Traverse.Create(card.Anim).Field("deathParticles").SetValue(death);
+        ParticleSystem system = FTN.Particles.Create(card, new Texture2D(4, 4), 0.1f, 3);
+        Assert.NotSame(death, system.gameObject);
+        Assert.Equal(3, system.main.maxParticles);
+        var buffer = new ParticleSystem.Particle[5];
+        FTN.Particles.Hold(system, buffer, 5, 0.1f, i => new Vector3(i, 0, 0));
+        Assert.Equal(3, system.particleCount);
+        FTN.Particles.Hold(system, buffer, 2, 0.1f, i => new Vector3(0, i, 0), i => 0.5f);
+        Assert.Equal(2, system.particleCount);
+        Assert.Equal(new Vector3(0, 1, 0), buffer[1].position);
+        Assert.Equal(0.5f, buffer[1].startSize);
+    }
 }
