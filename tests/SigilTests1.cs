@@ -103,4 +103,23 @@ public class SigilTests1
         Assert.Single(wall.Info.TempDecals);
         Assert.True(wall.RenderInfo.overriddenAbilityIcons.ContainsKey(doomed));
     }
+
+    [Fact]
+    public void LycanBiteRaisesNothingWhenItsSideIsFull()
+    {
+        BoardManager board = Game.Battle(1);
+        PlayableCard bite = Game.Play("FTN_Lycan", board.playerSlots[0]);
+        CardInfo weak = Plain("FTN_Wall");
+        weak.baseHealth = 1;
+        Game.Run(Put(weak, board.opponentSlots[0]).TakeDamage(1, bite));
+        Assert.Equal(new[] { bite }, board.CardsOnBoard);
+    }
+
+    [Fact]
+    public void EscapeLeavesAnOpponentsCardOutOfTheDeck()
+    {
+        BoardManager board = Game.Battle();
+        Game.Run(Put(With(FTN.Escape.ability), board.opponentSlots[0]).Die(false));
+        Assert.Empty(Singleton<CardDrawPiles>.Instance.Deck.Cards);
+    }
 }
