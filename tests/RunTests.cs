@@ -229,9 +229,7 @@ public class RunTests
     [Fact]
     public void BoggartHidesAsTheFirstSideCardAndASacrificeRevealsIt()
     {
-        BoardManager board = Game.Battle();
-        if (CardLoader.GetCardByName("Squirrel") == null)
-            CardLoader.AllData.Add(new CardInfo { name = "Squirrel", displayedName = "Squirrel", baseHealth = 1, tribes = { Tribe.Squirrel } });
+        BoardManager board = Game.Battle(); Squirrels();
         RunState.Run.playerDeck.AddCard(CardLoader.GetCardByName("FTN_Boggart"));
         var piles = new GameObject("Part1Piles").AddComponent<Part1CardDrawPiles>();
         Assert.Empty(piles.DeckData);
@@ -292,5 +290,46 @@ public class RunTests
         PlayableCard late = PlayableCard.Spawn((CardInfo)dog.Clone());
         Game.Run(board.ResolveCardOnBoard(late, board.playerSlots[2]));
         Assert.DoesNotContain(FTN.DarkDependent.ability, late.AllAbilities());
+    }
+
+    static void Squirrels()
+    {
+        if (CardLoader.GetCardByName("Squirrel") == null)
+            CardLoader.AllData.Add(new CardInfo { name = "Squirrel", displayedName = "Squirrel", baseHealth = 1, tribes = { Tribe.Squirrel } });
+    }
+
+    [Fact]
+    public void BoggartStaysOutOfViewsSelectionsAndTrialsAndItsDisguiseIsDrawnAtTheSeededTurn()
+    {
+        Game.Battle(); Squirrels();
+        CardInfo boggart = CardLoader.GetCardByName("FTN_Boggart"), wall = CardLoader.GetCardByName("FTN_Shoggoth");
+        RunState.Run.playerDeck.AddCard(boggart);
+        RunState.Run.playerDeck.AddCard(wall);
+        var array = new GameObject("Array").AddComponent<SelectableCardArray>();
+        Game.Run(array.DisplayUntilCancelled(new List<CardInfo> { boggart, wall }));
+        Assert.Equal(new[] { wall }, array.shown);
+        Game.Run(array.SelectCardFrom(new List<CardInfo> { boggart, wall }, null));
+        Assert.Equal(new[] { wall }, array.shown);
+        Assert.Equal(new[] { wall }, new GameObject("Trial").AddComponent<DeckTrialSequencer>().ChooseCardsFromDeck());
+
+        var piles = new GameObject("Part1Piles").AddComponent<Part1CardDrawPiles>();
+        piles.SideDeck.Cards.AddRange(piles.SideDeckData);
+        int hideAt = (int)AccessTools.Field(typeof(FTN.HiddenBoggart), "hideAt").GetValue(null);
+        for (int draw = 1; draw < hideAt; draw++)
+            Assert.False(FTN.HiddenBoggart.IsDisguise(piles.SideDeck.Draw()));
+        Assert.True(FTN.HiddenBoggart.IsDisguise(piles.SideDeck.Draw()));
+    }
+
+    [Fact]
+    public void BoggartOnTheBoardPassesItsStatGainsToThePlayersSquirrels()
+    {
+        BoardManager board = Game.Battle(); Squirrels();
+        PlayableCard squirrel = Game.Play("Squirrel", board.playerSlots[0]);
+        PlayableCard foe = Game.Play("Squirrel", board.opponentSlots[0]);
+        PlayableCard boggart = Game.Play("FTN_Boggart", board.playerSlots[1]);
+        boggart.AddTemporaryMod(new CardModificationInfo(2, 1));
+        Assert.Equal((2, 2), (squirrel.Attack, squirrel.Health));
+        Assert.Equal((0, 1), (foe.Attack, foe.Health));
+        Assert.Equal(3 + 2, boggart.Attack);
     }
 }
