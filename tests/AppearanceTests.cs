@@ -203,4 +203,30 @@ public class AppearanceTests
         Assert.Equal(new Vector3(0, 1, 0), buffer[1].position);
         Assert.Equal(0.5f, buffer[1].startSize);
     }
+
+    [Fact]
+    public void TotemPoleRulebookPageShowsTheCarvedIconAndHeadsUntilTheBookCloses()
+    {
+        BoardManager board = Game.Battle();
+        RunState.Run.totemTops.Add(Tribe.Canine);
+        PlayableCard pole = Spawn("FTN_TotemPole");
+        var icon = new GameObject("Icon").AddComponent<AbilityIconInteractable>();
+        icon.transform.SetParent(pole.transform, false);
+        icon.AssignAbility(FTN.TotemCarvings.Totemic, pole.Info, pole);
+        icon.OnAlternateSelectStarted();
+        Assert.Same(FTN.TotemCarvings.Icon("Canine"), FTN.TotemCarvings.RulebookIcon);
+        Assert.Contains("Canine", AbilitiesUtil.GetInfo(FTN.TotemCarvings.Totemic).rulebookDescription);
+        var page = new GameObject("Page").AddComponent<AbilityPageContent>();
+        page.ShowAbility(FTN.TotemCarvings.Totemic);
+        Assert.Same(FTN.TotemCarvings.RulebookIcon, Traverse.Create(page).Field<Renderer>("iconRenderer").Value.material.mainTexture);
+        new GameObject("Book").AddComponent<RuleBookController>().SetShown(false);
+        Assert.Null(FTN.TotemCarvings.RulebookIcon);
+
+        CardInfo carved = CardLoader.GetCardByName("FTN_TotemPole");
+        carved.tribes.Add(Tribe.Canine);
+        PlayableCard tribal = PlayableCard.Spawn(carved);
+        Game.Run(board.ResolveCardOnBoard(tribal, board.playerSlots[0]));
+        PlayableCard dog = PlayableCard.Spawn(carved);
+        Assert.False(tribal.GetComponent<NevernamedsSigils.Totemic>().RespondsToOtherCardResolve(dog));
+    }
 }
