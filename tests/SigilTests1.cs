@@ -122,4 +122,24 @@ public class SigilTests1
         Game.Run(Put(With(FTN.Escape.ability), board.opponentSlots[0]).Die(false));
         Assert.Empty(Singleton<CardDrawPiles>.Instance.Deck.Cards);
     }
+
+    [Fact]
+    public void PowersurgeNeedsAFoeAndComesBackOnItsOwnersUpkeep()
+    {
+        BoardManager board = Game.Battle();
+        CardInfo info = Plain("FTN_Lycan");
+        info.abilities.Add(FTN.Powersurge.ability);
+        var surge = Put(info, board.playerSlots[0]).GetComponent<FTN.Powersurge>();
+        Assert.False(surge.CanActivate());
+        CardInfo wall = Plain("FTN_Wall");
+        wall.baseHealth = 9;
+        PlayableCard foe = Put(wall, board.opponentSlots[2]);
+        Game.Run(surge.Activate());
+        Assert.Equal(2, foe.Status.damageTaken);
+        Assert.False(surge.CanActivate());
+        Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(false));
+        Assert.False(surge.CanActivate());
+        Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(true));
+        Assert.True(surge.CanActivate());
+    }
 }
