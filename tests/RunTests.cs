@@ -332,4 +332,35 @@ public class RunTests
         Assert.Equal((0, 1), (foe.Attack, foe.Health));
         Assert.Equal(3 + 2, boggart.Attack);
     }
+
+    [Fact]
+    public void LosingTheFriendBattleCostsTheEggAndTheUsualOpponentIsHiddenMeanwhile()
+    {
+        Game.Battle(); EndSecret();
+        var leshy = new GameObject("Leshy").AddComponent<MeshRenderer>();
+        leshy.transform.SetParent(OpponentAnimationController.Instance.transform, false);
+        RunState.Run.playerDeck.AddCard(CardLoader.GetCardByName("FTN_Egg"));
+        EncounterData encounter = EncounterBuilder.Build(new CardBattleNodeData());
+        Game.Run(new GameObject("Opponent").AddComponent<Opponent>().IntroSequence(encounter));
+        Assert.False(leshy.enabled);
+
+        Singleton<TurnManager>.Instance.PlayerWon = false;
+        Game.Run(Singleton<TurnManager>.Instance.CleanupPhase());
+        Assert.Empty(RunState.Run.playerDeck.Cards);
+        Object.Destroy(leshy.gameObject);
+    }
+
+    [Fact]
+    public void TheBunnyIsAlwaysDustyAndACardDrawnOutsideTheRunDeckKeepsItsMark()
+    {
+        Game.Battle();
+        CardInfo bunny = CardLoader.GetCardByName("FTN_DustBunny");
+        Assert.Contains(FTN.GatheringDust.Decal(bunny), bunny.Decals);
+        CardInfo stray = CardLoader.GetCardByName("FTN_Shoggoth");
+        stray.Mods.Add(new CardModificationInfo { singletonId = FTN.GatheringDust.DustyId });
+        Singleton<CardDrawPiles>.Instance.Deck.AddCard(stray);
+        Singleton<CardDrawPiles>.Instance.Deck.Draw(stray);
+        Assert.True(FTN.GatheringDust.IsDusty(stray));
+        Assert.Empty(PlayerHand.Instance.CardsInHand);
+    }
 }
