@@ -296,4 +296,46 @@ public class SigilTests2
             Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(true));
         Assert.Equal(dies, card.Dead);
     }
+
+    [Theory]
+    [InlineData("FTN_Carbuncle", true)]
+    [InlineData("FTN_Friend", false)]
+    public void GoodFortunePassesAFailedTrialOnlyWhenTheCarbuncleIsOffered(string offered, bool passed)
+    {
+        Game.Battle();
+        SelectableCard card = new UnityEngine.GameObject(offered).AddComponent<SelectableCard>();
+        card.SetInfo(CardLoader.GetCardByName(offered));
+        DeckTrialSequencer trial = new UnityEngine.GameObject("Trial").AddComponent<DeckTrialSequencer>();
+        trial.requiredPower = 99;
+        Assert.Equal(passed, trial.TrialIsPassed(new List<CardInfo> { card.Info }, new List<SelectableCard> { card }));
+        Assert.Equal(passed, card.RenderInfo.portraitOverride != null);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void GoodFortuneCarriedSavesSomeCampfireRollsAndBringsSomeRares(bool carried)
+    {
+        Game.Battle();
+        UnityEngine.Random.rng = new System.Random(1);
+        if (carried) RunState.Run.playerDeck.AddCard(CardLoader.GetCardByName("FTN_Carbuncle"));
+        CardStatBoostSequencer fire = new UnityEngine.GameObject("Fire").AddComponent<CardStatBoostSequencer>();
+        fire.safe = 0f;
+        int burned = 0, rares = 0;
+        CardInfo common = CardLoader.GetCardByName("FTN_Friend");
+        common.metaCategories.Add(CardMetaCategory.ChoiceNode);
+        CardLoader.AllData.Add(common);
+        for (int i = 1; i <= 40; i++)
+        {
+            int seed = i * 7919;
+            fire.seed = seed;
+            Game.Run(fire.StatBoostSequence());
+            burned += fire.burned ? 1 : 0;
+            var choices = new Part1CardChoiceGenerator().GenerateChoices(new CardChoicesNodeData { choicesType = CardChoicesType.Random }, seed);
+            rares += choices.Count(c => c.CardInfo.metaCategories.Contains(CardMetaCategory.Rare));
+        }
+        CardLoader.AllData.Remove(common);
+        Assert.Equal(carried, burned < 40);
+        Assert.Equal(carried, rares > 0);
+    }
 }
