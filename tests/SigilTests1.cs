@@ -142,4 +142,16 @@ public class SigilTests1
         Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(true));
         Assert.True(surge.CanActivate());
     }
+
+    [Theory]
+    [InlineData(false, false)]
+    [InlineData(true, true)]
+    public void LabyrinthStandsStillWhileTerrainHoldsTheOpponentsSide(bool terrainOnPlayerSide, bool turns)
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard minotaur = Game.Play("FTN_Minotaur", board.opponentSlots[3]);
+        Game.Play("FTN_Wall", terrainOnPlayerSide ? board.playerSlots[1] : board.opponentSlots[1]);
+        Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(false));
+        Assert.Equal(turns, minotaur.Slot != board.opponentSlots[3]);
+    }
 }
