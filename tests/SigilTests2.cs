@@ -338,4 +338,18 @@ public class SigilTests2
         Assert.Equal(carried, burned < 40);
         Assert.Equal(carried, rares > 0);
     }
+
+    [Fact]
+    public void GoodFortuneRescuesEveryCoinOfFlipAndUnlucky()
+    {
+        BoardManager board = Game.Battle();
+        UnityEngine.Random.rng = new System.Random(1);
+        Game.Play("FTN_Carbuncle", board.playerSlots[0]);
+        PlayableCard flip = With("FTN_DeepOne", board.playerSlots[1], NevernamedsSigils.Flip.ability);
+        With("FTN_Buer", board.playerSlots[2], NevernamedsSigils.Unlucky.ability);
+        for (int i = 0; i < 10; i++)
+            Game.Run(flip.GetComponent<NevernamedsSigils.Flip>().Activate());
+        PlayableCard played = With("FTN_DeepOne", board.playerSlots[3]);
+        Assert.Equal((11, 0, 0), (flip.Attack, flip.Status.damageTaken, played.Status.damageTaken));
+    }
 }
