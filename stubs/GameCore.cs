@@ -564,7 +564,7 @@ namespace DiskCardGame
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerator AssignCardToSlot(PlayableCard card, CardSlot slot, float transitionDuration = 0.1f, Action tweenCompleteCallback = null, bool resolveTriggers = true)
         {
-            if (card.Slot != null && card.Slot.Card == card) card.Slot.Card = null;
+            if (card.Slot != null) card.Slot.Card = null;
             card.Slot = slot;
             slot.Card = card;
             card.OpponentCard = !slot.IsPlayerSlot;

@@ -258,6 +258,7 @@ public class RunTests
         try
         {
             Assert.Equal(offered, new Part1RareChoiceGenerator().GenerateChoices(3).Exists(c => c.CardInfo.name == "FTN_Krampus"));
+            Assert.Equal(krampusnacht, CardManager.AllCardsCopy.First(c => c.name == "FTN_Krampus").metaCategories.Contains(CardMetaCategory.Rare));
         }
         finally { FTN.FTNConfig.ElusiveRareOdds.Value = 0; FTN.FTNConfig.EnableElusiveRares.Value = true; FTN.FTNConfig.KrampusAllYear.Value = false; }
     }
