@@ -154,4 +154,21 @@ public class SigilTests1
         Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(false));
         Assert.Equal(turns, minotaur.Slot != board.opponentSlots[3]);
     }
+
+    [Fact]
+    public void PlunderTakesOnlyAbilitiesItLacksAndWithNoAllyItsLootIsLost()
+    {
+        BoardManager board = Game.Battle();
+        CardInfo thiefInfo = With(FTN.Plunder.ability, "FTN_Wall");
+        thiefInfo.abilities.Add(Ability.Flying);
+        PlayableCard thief = Put(thiefInfo, board.playerSlots[0]);
+        CardInfo rich = Plain("FTN_Wall");
+        rich.abilities.AddRange(new[] { Ability.Flying, Ability.Evolve });
+        PlayableCard victim = Put(rich, board.opponentSlots[0]);
+        for (int i = 0; i < 2; i++) Game.Run(victim.TakeDamage(0, thief));
+        Assert.Equal(new[] { Ability.Evolve }, thief.TemporaryMods.SelectMany(m => m.abilities));
+        Assert.Equal(new[] { Ability.Flying }, victim.AllAbilities());
+        Game.Run(thief.Die(false));
+        Assert.Equal(new[] { victim }, board.CardsOnBoard);
+    }
 }
