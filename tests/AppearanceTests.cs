@@ -94,7 +94,7 @@ public class AppearanceTests
         Assert.DoesNotContain(common, cards.First(c => c.name == "FTN_Shoggoth").Decals);
         CardInfo plain = cards.FirstOrDefault(c => c.GetExtendedProperty("BannedSigilTransferVictim") != null
             && c.GetExtendedProperty("HideSigilStitches") == null && !c.appearanceBehaviour.Contains(CardAppearanceBehaviour.Appearance.RareCardBackground));
-        if (plain != null) Assert.Contains(common, plain.Decals);
+        Assert.Contains(common, plain.Decals);
         Assert.All(cards.Where(c => c.GetExtendedProperty("BannedSigilTransferVictim") == null), c => Assert.DoesNotContain(rare, c.Decals));
     }
 
