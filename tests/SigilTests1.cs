@@ -171,4 +171,16 @@ public class SigilTests1
         Game.Run(thief.Die(false));
         Assert.Equal(new[] { victim }, board.CardsOnBoard);
     }
+
+    [Fact]
+    public void IgniteOpponentsSparesAnAllyThatJoinsItsSide()
+    {
+        BoardManager board = Game.Battle();
+        FTN.Util.TryFindAbility("Burning", out Ability burning);
+        Game.Play("FTN_Firedrake", board.playerSlots[0]);
+        PlayableCard ally = Game.Play("FTN_Wall", board.playerSlots[1]);
+        PlayableCard foe = Game.Play("FTN_Wall", board.opponentSlots[1]);
+        Assert.False(ally.HasAbility(burning));
+        Assert.True(foe.HasAbility(burning));
+    }
 }
