@@ -79,6 +79,9 @@ public class AppearanceTests
         shoggoth.ClearAppearanceBehaviours();
         Assert.Null(shoggoth.cardback);
         Assert.Null(Spawn("FTN_Krampus").cardback);
+        CardInfo missing = CardLoader.GetCardByName("FTN_Shoggoth");
+        missing.SetExtendedProperty("CustomCardBack", "NoSuchCardback.png");
+        Assert.Null(PlayableCard.Spawn(missing).cardback);
     }
 
     [Fact]
