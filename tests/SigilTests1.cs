@@ -183,4 +183,16 @@ public class SigilTests1
         Assert.False(ally.HasAbility(burning));
         Assert.True(foe.HasAbility(burning));
     }
+
+    [Theory]
+    [InlineData(true, 1)]
+    [InlineData(false, 0)]
+    public void PearlSpewerSpillsNothingUnhurtOrOnTheOpponentsSide(bool opponent, int hits)
+    {
+        BoardManager board = Game.Battle();
+        PlayableCard clam = Game.Play("FTN_GiantSpaceClam", opponent ? board.opponentSlots[0] : board.playerSlots[0]);
+        for (int i = 0; i < hits; i++) Game.Run(clam.TakeDamage(1, null));
+        Game.Run(clam.Die(false));
+        Assert.Empty(Singleton<PlayerHand>.Instance.CardsInHand);
+    }
 }
