@@ -195,4 +195,18 @@ public class SigilTests1
         Game.Run(clam.Die(false));
         Assert.Empty(Singleton<PlayerHand>.Instance.CardsInHand);
     }
+
+    [Fact]
+    public void MomentumKeepsItsSavedCountUntilItsOwnIdleUpkeepOrDeath()
+    {
+        BoardManager board = Game.Battle();
+        CardInfo info = (CardInfo)CardLoader.GetCardByName("FTN_Teumessian").Clone();
+        info.mods.Add(new CardModificationInfo { singletonId = "FTN_Momentum:3" });
+        PlayableCard fox = Put(info, board.playerSlots[0]);
+        var momentum = fox.GetComponent<FTN.Momentum>();
+        Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(false));
+        Assert.Equal(3, momentum.GetStatValues()[0]);
+        Game.Run(fox.Die(false));
+        Assert.Equal("FTN_Momentum:0", fox.Info.mods.Single(m => m.singletonId != null).singletonId);
+    }
 }
