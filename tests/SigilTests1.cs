@@ -209,4 +209,17 @@ public class SigilTests1
         Game.Run(fox.Die(false));
         Assert.Equal("FTN_Momentum:0", fox.Info.mods.Single(m => m.singletonId != null).singletonId);
     }
+
+    [Fact]
+    public void LightningBoltStillArcsFromATargetItKills()
+    {
+        BoardManager board = Game.Battle();
+        Game.Play("FTN_Raiju", board.playerSlots[3]);
+        PlayableCard tall = Put(Plain("FTN_Wall"), board.opponentSlots[1]);
+        CardInfo small = Plain("FTN_Wall");
+        small.baseHealth = 1;
+        PlayableCard beside = Put(small, board.opponentSlots[2]);
+        Game.Run(Singleton<TurnManager>.Instance.CombatPhaseManager.SlotAttackSequence(board.playerSlots[3]));
+        Assert.True(tall.Dead && beside.Dead);
+    }
 }
