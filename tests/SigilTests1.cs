@@ -222,4 +222,15 @@ public class SigilTests1
         Game.Run(Singleton<TurnManager>.Instance.CombatPhaseManager.SlotAttackSequence(board.playerSlots[3]));
         Assert.True(tall.Dead && beside.Dead);
     }
+
+    [Theory]
+    [InlineData(2, false, 1)]
+    [InlineData(4, true, 0)]
+    public void ReleaseTenantsSpillsOnlyIntoFreeSlotsAndNotWhenSacrificed(int width, bool sacrifice, int tenants)
+    {
+        BoardManager board = Game.Battle(width);
+        PlayableCard horse = Game.Play("FTN_StalkingHorse", board.playerSlots[0]);
+        Game.Run(horse.Die(sacrifice));
+        Assert.Equal(tenants, board.playerSlots.Count(s => s.Card?.Info.name == "FTN_Wickerthings"));
+    }
 }
