@@ -18,7 +18,9 @@ namespace UnityEngine
             return (T)original.MemberwiseClone();
         }
         public static GameObject Instantiate(GameObject original, Transform parent) { GameObject copy = Instantiate(original); copy.transform.SetParent(parent, false); return copy; }
-        public static void Destroy(Object o) { if (o is GameObject go) go.DestroyTree(); else if (o is Component c) { c.gameObject.components.Remove(c); c.destroyed = true; } else if (o != null) o.destroyed = true; }
+        public static void Destroy(Object o) { if (o is GameObject go) go.DestroyTree(); else if (o is Component c) { if (!c.destroyed) c.OnDestroyed(); c.gameObject.components.Remove(c); c.destroyed = true; } else if (o != null) o.destroyed = true; }
+        // The engine calls a behaviour's OnDestroy, if it has one, as it is destroyed.
+        internal void OnDestroyed() => GetType().GetMethod("OnDestroy", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.Invoke(this, null);
         public static void Destroy(Object o, float delay) => Destroy(o);
         public static void DestroyImmediate(Object o) => Destroy(o);
         public override string ToString() => name;
@@ -65,6 +67,8 @@ namespace UnityEngine
         }
         internal void DestroyTree()
         {
+            if (destroyed) return;
+            foreach (var c in components.Where(c => !c.destroyed).ToList()) c.OnDestroyed();
             destroyed = true;
             foreach (var c in components) c.destroyed = true;
             foreach (var child in transform.children.ToList()) child.gameObject.DestroyTree();

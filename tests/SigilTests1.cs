@@ -90,7 +90,7 @@ public class SigilTests1
     }
 
     [Fact]
-    public void DoomMarkShortensAnExistingCountdownToTwoAndStampsAPaw()
+    public void DoomMarkShortensAnExistingCountdownToTwoAndStampsAPawUntilTheCardIsGone()
     {
         BoardManager board = Game.Battle();
         FTN.Util.TryFindAbility("Doomed", out Ability doomed);
@@ -102,6 +102,9 @@ public class SigilTests1
         Assert.True(wall.HasAbility(doomed));
         Assert.Single(wall.Info.TempDecals);
         Assert.True(wall.RenderInfo.overriddenAbilityIcons.ContainsKey(doomed));
+        Game.Run(wall.Die(false));
+        Assert.Equal("3", wall.Info.GetExtendedProperty("CustomDoomedDuration"));
+        Assert.Empty(wall.Info.TempDecals);
     }
 
     [Fact]
