@@ -445,11 +445,18 @@ namespace UnityEngine
     public struct Ray { }
     public struct RaycastHit { public Collider collider; public Transform transform => collider?.transform; }
     public class Collider : Component { }
-    public static class Physics { public static RaycastHit[] RaycastAll(Ray ray) => new RaycastHit[0]; }
+    // Nothing is drawn, so the pointer's ray hits what the pointer is set over.
+    public static class Physics
+    {
+        public static readonly List<Collider> underPointer = new List<Collider>();
+        public static RaycastHit[] RaycastAll(Ray ray) => underPointer.Where(c => c).Select(c => new RaycastHit { collider = c }).ToArray();
+    }
+    // The mouse: where it is and which buttons went down this frame.
     public static class Input
     {
         public static Vector3 mousePosition;
-        public static bool GetMouseButtonDown(int button) => false;
+        public static readonly HashSet<int> buttonsDown = new HashSet<int>();
+        public static bool GetMouseButtonDown(int button) => buttonsDown.Contains(button);
     }
     public static class LayerMask { public static int NameToLayer(string name) => 0; }
 }

@@ -119,9 +119,24 @@ public class AppearanceTests
     [Fact]
     public void SecretTreeGlowsUntilItsEggIsTaken()
     {
-        Game.Battle();
+        BoardManager board = Game.Battle();
         PlayableCard tree = Spawn("FTN_Tree");
         Assert.True(tree.RenderInfo.forceEmissivePortrait);
+        Game.Run(board.ResolveCardOnBoard(tree, board.playerSlots[0]));
+        var egg = tree.GetComponent<FTN.EggBehindTree>();
+        Physics.underPointer.Add(new GameObject("Bark").AddComponent<Collider>());
+        Physics.underPointer[0].transform.SetParent(tree.transform, false);
+        try
+        {
+            Camera.main = new GameObject("Camera").AddComponent<Camera>();
+            egg.ManagedUpdate();
+            Input.buttonsDown.Add(0);
+            egg.ManagedUpdate();
+            egg.ManagedUpdate();
+        }
+        finally { Input.buttonsDown.Clear(); Physics.underPointer.Clear(); }
+        Assert.Single(RunState.Run.playerDeck.Cards, c => c.name == "FTN_Egg");
+        Assert.False(tree.RenderInfo.forceEmissivePortrait);
         tree.ClearAppearanceBehaviours();
         Assert.False(tree.RenderInfo.forceEmissivePortrait);
     }
