@@ -53,9 +53,11 @@ internal static class Game
     internal static void Run(IEnumerator routine) => MonoBehaviour.Run(routine);
 
     // Plays the named card into the slot, firing its triggers as the game does.
-    internal static PlayableCard Play(string name, CardSlot slot)
+    internal static PlayableCard Play(string name, CardSlot slot) => Play(CardLoader.GetCardByName(name), slot);
+
+    internal static PlayableCard Play(CardInfo info, CardSlot slot)
     {
-        PlayableCard card = PlayableCard.Spawn(CardLoader.GetCardByName(name), !slot.IsPlayerSlot);
+        PlayableCard card = PlayableCard.Spawn(info, !slot.IsPlayerSlot);
         Run(Singleton<BoardManager>.Instance.ResolveCardOnBoard(card, slot));
         return card;
     }

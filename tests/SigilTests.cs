@@ -14,9 +14,7 @@ public class SigilTests
         CardInfo info = (CardInfo)CardLoader.GetCardByName(name).Clone();
         info.specialAbilities.Add(special);
         if (key != null) info.SetExtendedProperty(key, value);
-        PlayableCard card = PlayableCard.Spawn(info, !slot.IsPlayerSlot);
-        Game.Run(Singleton<BoardManager>.Instance.ResolveCardOnBoard(card, slot));
-        return card;
+        return Game.Play(info, slot);
     }
 
     static void Attack(CardSlot slot) => Game.Run(Turns.CombatPhaseManager.SlotAttackSequence(slot));

@@ -22,13 +22,6 @@ public class SigilTests1
         return info;
     }
 
-    static PlayableCard Put(CardInfo info, CardSlot slot)
-    {
-        var card = PlayableCard.Spawn(info, !slot.IsPlayerSlot);
-        Game.Run(Singleton<BoardManager>.Instance.ResolveCardOnBoard(card, slot));
-        return card;
-    }
-
     [Fact]
     public void ShiftOnDrawWithNoCelestialsLeavesTheCard()
     {
@@ -44,9 +37,9 @@ public class SigilTests1
         PlayableCard bite = Game.Play("FTN_Lycan", board.playerSlots[0]);
         CardInfo weak = Plain("FTN_Wall");
         weak.baseHealth = 1;
-        Game.Run(Put(Plain("FTN_Wall"), board.opponentSlots[1]).Die(false));
+        Game.Run(Game.Play(Plain("FTN_Wall"), board.opponentSlots[1]).Die(false));
         Assert.Single(board.CardsOnBoard);
-        Game.Run(Put(weak, board.opponentSlots[0]).TakeDamage(1, bite));
+        Game.Run(Game.Play(weak, board.opponentSlots[0]).TakeDamage(1, bite));
         Assert.Equal("FTN_Werepup", board.playerSlots.Single(s => s.Card != null && s.Card != bite).Card.Info.name);
     }
 
@@ -56,7 +49,7 @@ public class SigilTests1
         BoardManager board = Game.Battle();
         CardInfo pup = With(FTN.GrowUp.ability);
         pup.tribes.Clear();
-        Assert.Null(Put(pup, board.playerSlots[0]).Info.evolveParams?.evolution);
+        Assert.Null(Game.Play(pup, board.playerSlots[0]).Info.evolveParams?.evolution);
     }
 
     [Fact]
@@ -65,7 +58,7 @@ public class SigilTests1
         BoardManager board = Game.Battle();
         CardInfo minotaur = With(FTN.DeadEnd.ability);
         minotaur.SetExtendedProperty("DeadEndOverride", "FTN_Wall");
-        Put(minotaur, board.playerSlots[0]);
+        Game.Play(minotaur, board.playerSlots[0]);
         Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(false));
         Assert.Single(board.CardsOnBoard);
     }
@@ -79,10 +72,10 @@ public class SigilTests1
         FTN.Smother.Fog.Clear();
         CardInfo smog = Plain("FTN_Wall");
         smog.abilities.Add(FTN.Smother.ability);
-        Put(smog, board.opponentSlots[0]);
+        Game.Play(smog, board.opponentSlots[0]);
         CardInfo striker = ignores ? With(FTN.IgnoreSmother.ability, "FTN_Lycan") : Plain("FTN_Lycan");
         striker.baseAttack = 3;
-        Put(striker, board.playerSlots[1]);
+        Game.Play(striker, board.playerSlots[1]);
         Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(false));
         Game.Run(Singleton<TurnManager>.Instance.DoCombatPhase(true));
         FTN.Smother.Fog.Clear();
@@ -114,7 +107,7 @@ public class SigilTests1
         PlayableCard bite = Game.Play("FTN_Lycan", board.playerSlots[0]);
         CardInfo weak = Plain("FTN_Wall");
         weak.baseHealth = 1;
-        Game.Run(Put(weak, board.opponentSlots[0]).TakeDamage(1, bite));
+        Game.Run(Game.Play(weak, board.opponentSlots[0]).TakeDamage(1, bite));
         Assert.Equal(new[] { bite }, board.CardsOnBoard);
     }
 
@@ -122,7 +115,7 @@ public class SigilTests1
     public void EscapeLeavesAnOpponentsCardOutOfTheDeck()
     {
         BoardManager board = Game.Battle();
-        Game.Run(Put(With(FTN.Escape.ability), board.opponentSlots[0]).Die(false));
+        Game.Run(Game.Play(With(FTN.Escape.ability), board.opponentSlots[0]).Die(false));
         Assert.Empty(Singleton<CardDrawPiles>.Instance.Deck.Cards);
     }
 
@@ -132,11 +125,11 @@ public class SigilTests1
         BoardManager board = Game.Battle();
         CardInfo info = Plain("FTN_Lycan");
         info.abilities.Add(FTN.Powersurge.ability);
-        var surge = Put(info, board.playerSlots[0]).GetComponent<FTN.Powersurge>();
+        var surge = Game.Play(info, board.playerSlots[0]).GetComponent<FTN.Powersurge>();
         Assert.False(surge.CanActivate());
         CardInfo wall = Plain("FTN_Wall");
         wall.baseHealth = 9;
-        PlayableCard foe = Put(wall, board.opponentSlots[2]);
+        PlayableCard foe = Game.Play(wall, board.opponentSlots[2]);
         Game.Run(surge.Activate());
         Assert.Equal(2, foe.Status.damageTaken);
         Assert.False(surge.CanActivate());
@@ -164,10 +157,10 @@ public class SigilTests1
         BoardManager board = Game.Battle();
         CardInfo thiefInfo = With(FTN.Plunder.ability, "FTN_Wall");
         thiefInfo.abilities.Add(Ability.Flying);
-        PlayableCard thief = Put(thiefInfo, board.playerSlots[0]);
+        PlayableCard thief = Game.Play(thiefInfo, board.playerSlots[0]);
         CardInfo rich = Plain("FTN_Wall");
         rich.abilities.AddRange(new[] { Ability.Flying, Ability.Evolve });
-        PlayableCard victim = Put(rich, board.opponentSlots[0]);
+        PlayableCard victim = Game.Play(rich, board.opponentSlots[0]);
         for (int i = 0; i < 2; i++) Game.Run(victim.TakeDamage(0, thief));
         Assert.Equal(new[] { Ability.Evolve }, thief.TemporaryMods.SelectMany(m => m.abilities));
         Assert.Equal(new[] { Ability.Flying }, victim.AllAbilities());
@@ -205,7 +198,7 @@ public class SigilTests1
         BoardManager board = Game.Battle();
         CardInfo info = (CardInfo)CardLoader.GetCardByName("FTN_Teumessian").Clone();
         info.mods.Add(new CardModificationInfo { singletonId = "FTN_Momentum:3" });
-        PlayableCard fox = Put(info, board.playerSlots[0]);
+        PlayableCard fox = Game.Play(info, board.playerSlots[0]);
         var momentum = fox.GetComponent<FTN.Momentum>();
         Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(false));
         Assert.Equal(3, momentum.GetStatValues()[0]);
@@ -218,10 +211,10 @@ public class SigilTests1
     {
         BoardManager board = Game.Battle();
         Game.Play("FTN_Raiju", board.playerSlots[3]);
-        PlayableCard tall = Put(Plain("FTN_Wall"), board.opponentSlots[1]);
+        PlayableCard tall = Game.Play(Plain("FTN_Wall"), board.opponentSlots[1]);
         CardInfo small = Plain("FTN_Wall");
         small.baseHealth = 1;
-        PlayableCard beside = Put(small, board.opponentSlots[2]);
+        PlayableCard beside = Game.Play(small, board.opponentSlots[2]);
         Game.Run(Singleton<TurnManager>.Instance.CombatPhaseManager.SlotAttackSequence(board.playerSlots[3]));
         Assert.True(tall.Dead && beside.Dead);
     }

@@ -9,9 +9,7 @@ public class SigilTests2
     {
         CardInfo info = CardLoader.GetCardByName(name);
         info.abilities = abilities.ToList();
-        PlayableCard card = PlayableCard.Spawn(info, !slot.IsPlayerSlot);
-        Game.Run(Singleton<BoardManager>.Instance.ResolveCardOnBoard(card, slot));
-        return card;
+        return Game.Play(info, slot);
     }
 
     [Fact]

@@ -6,12 +6,6 @@ using Xunit;
 public class SigilTests3
 {
     static TurnManager Turns => Singleton<TurnManager>.Instance;
-    static PlayableCard Put(CardInfo info, CardSlot slot)
-    {
-        PlayableCard card = PlayableCard.Spawn(info, !slot.IsPlayerSlot);
-        Game.Run(Singleton<BoardManager>.Instance.ResolveCardOnBoard(card, slot));
-        return card;
-    }
     static CardInfo Card(string name, int attack = 1, int health = 1)
     {
         CardInfo info = (CardInfo)CardLoader.GetCardByName("FTN_Wall").Clone();
@@ -25,7 +19,7 @@ public class SigilTests3
     public void RestlessReturnsToHandAtALaterUpkeepWhenUnopposed()
     {
         BoardManager board = Game.Battle();
-        PlayableCard card = Put(With(Card("Walker"), FTN.Restless.ability), board.playerSlots[0]);
+        PlayableCard card = Game.Play(With(Card("Walker"), FTN.Restless.ability), board.playerSlots[0]);
         Game.Run(Turns.DoUpkeepPhase(true));
         Assert.Null(board.playerSlots[0].Card);
         Assert.Contains(Singleton<PlayerHand>.Instance.CardsInHand, c => c.Info.name == "Walker");
@@ -35,9 +29,9 @@ public class SigilTests3
     public void RestlessStaysWhenOpposedOrAtTheOpponentsUpkeep()
     {
         BoardManager board = Game.Battle();
-        PlayableCard opposed = Put(With(Card("Opposed"), FTN.Restless.ability), board.playerSlots[1]);
-        PlayableCard free = Put(With(Card("Free"), FTN.Restless.ability), board.playerSlots[0]);
-        Put(Card("Foe"), board.opponentSlots[1]);
+        PlayableCard opposed = Game.Play(With(Card("Opposed"), FTN.Restless.ability), board.playerSlots[1]);
+        PlayableCard free = Game.Play(With(Card("Free"), FTN.Restless.ability), board.playerSlots[0]);
+        Game.Play(Card("Foe"), board.opponentSlots[1]);
         Game.Run(Turns.DoUpkeepPhase(false));
         Assert.Same(free, board.playerSlots[0].Card);
         Game.Run(Turns.DoUpkeepPhase(true));
@@ -50,8 +44,8 @@ public class SigilTests3
     {
         BoardManager board = Game.Battle();
         PlayableCard mari = Game.Play("FTN_MariLwyd", board.playerSlots[0]);
-        Put(Card("Foe"), board.opponentSlots[1]);
-        PlayableCard host = Put(Card("Weak", 1, 3), board.opponentSlots[0]);
+        Game.Play(Card("Foe"), board.opponentSlots[1]);
+        PlayableCard host = Game.Play(Card("Weak", 1, 3), board.opponentSlots[0]);
         Game.Run(Turns.DoUpkeepPhase(true));
         Assert.Same(host, board.playerSlots[0].Card);
         Assert.False(host.OpponentCard);
@@ -67,7 +61,7 @@ public class SigilTests3
         BoardManager board = Game.Battle();
         PlayableCard mari = Game.Play("FTN_MariLwyd", board.playerSlots[0]);
         CardInfo info = Card("Host", attack, 3); info.traits.Add(trait);
-        PlayableCard host = Put(info, board.opponentSlots[0]);
+        PlayableCard host = Game.Play(info, board.opponentSlots[0]);
         Game.Run(Turns.DoUpkeepPhase(true));
         Assert.Same(mari, board.playerSlots[0].Card);
         Assert.Same(host, board.opponentSlots[0].Card);
@@ -77,7 +71,7 @@ public class SigilTests3
     public void CheshireGrinTurnsBackIntoCheshireInsteadOfDying()
     {
         BoardManager board = Game.Battle();
-        PlayableCard grin = Put(With(CardLoader.GetCardByName("FTN_CheshireGrin"), NevernamedsSigils.Doomed.ability), board.playerSlots[0]);
+        PlayableCard grin = Game.Play(With(CardLoader.GetCardByName("FTN_CheshireGrin"), NevernamedsSigils.Doomed.ability), board.playerSlots[0]);
         Game.Run(Turns.DoTurnEnd(true));
         Assert.False(grin.Dead);
         Assert.Same(grin, board.playerSlots[0].Card);
@@ -90,7 +84,7 @@ public class SigilTests3
         BoardManager board = Game.Battle();
         CardInfo info = With(CardLoader.GetCardByName("FTN_CheshireGrin"), NevernamedsSigils.Doomed.ability);
         info.extensionTable["ReturnBeforeDoomedInto"] = "NoSuchCard";
-        PlayableCard grin = Put(info, board.playerSlots[0]);
+        PlayableCard grin = Game.Play(info, board.playerSlots[0]);
         Game.Run(Turns.DoTurnEnd(true));
         Assert.True(grin.Dead);
     }
@@ -107,10 +101,10 @@ public class SigilTests3
     public void HowlBuffsCanineAlliesWhoStrikeBackAtItsAttacker()
     {
         BoardManager board = Game.Battle();
-        Put(With(Card("Howler", 0, 5), FTN.Howl.ability), board.playerSlots[0]);
+        Game.Play(With(Card("Howler", 0, 5), FTN.Howl.ability), board.playerSlots[0]);
         CardInfo wolf = Card("Wolf", 1, 1); wolf.tribes.Add(Tribe.Canine);
-        PlayableCard ally = Put(wolf, board.playerSlots[2]);
-        PlayableCard striker = Put(Card("Striker", 1, 5), board.opponentSlots[0]);
+        PlayableCard ally = Game.Play(wolf, board.playerSlots[2]);
+        PlayableCard striker = Game.Play(Card("Striker", 1, 5), board.opponentSlots[0]);
         Assert.Equal((2, 2), (ally.Attack, ally.Health));
         Game.Run(Turns.DoCombatPhase(false));
         Assert.Equal(3, striker.Health);
@@ -120,10 +114,10 @@ public class SigilTests3
     public void BloodseekerStrikesTheCostliestNearestFoe()
     {
         BoardManager board = Game.Battle();
-        Put(With(Card("Seeker", 1, 1), FTN.Bloodseeker.ability), board.playerSlots[1]);
-        PlayableCard near = Put(Costing("Near", 2), board.opponentSlots[0]);
-        PlayableCard cheap = Put(Costing("Cheap", 1), board.opponentSlots[2]);
-        PlayableCard far = Put(Costing("Far", 2), board.opponentSlots[3]);
+        Game.Play(With(Card("Seeker", 1, 1), FTN.Bloodseeker.ability), board.playerSlots[1]);
+        PlayableCard near = Game.Play(Costing("Near", 2), board.opponentSlots[0]);
+        PlayableCard cheap = Game.Play(Costing("Cheap", 1), board.opponentSlots[2]);
+        PlayableCard far = Game.Play(Costing("Far", 2), board.opponentSlots[3]);
         Game.Run(Turns.DoCombatPhase(true));
         Assert.Equal((2, 3, 3), (near.Health, cheap.Health, far.Health));
         Assert.Equal(0, Turns.CombatPhaseManager.DamageDealtThisPhase);
@@ -133,8 +127,8 @@ public class SigilTests3
     public void BloodseekerWithNoCostlyFoeAttacksAsUsual()
     {
         BoardManager board = Game.Battle();
-        Put(With(Card("Seeker", 1, 1), FTN.Bloodseeker.ability), board.playerSlots[1]);
-        PlayableCard free = Put(Costing("Free", 0), board.opponentSlots[0]);
+        Game.Play(With(Card("Seeker", 1, 1), FTN.Bloodseeker.ability), board.playerSlots[1]);
+        PlayableCard free = Game.Play(Costing("Free", 0), board.opponentSlots[0]);
         Game.Run(Turns.DoCombatPhase(true));
         Assert.Equal(3, free.Health);
         Assert.Equal(1, Turns.CombatPhaseManager.DamageDealtThisPhase);
@@ -148,7 +142,7 @@ public class SigilTests3
         BoardManager board = Game.Battle();
         Game.Play("FTN_Krampus", board.playerSlots[0]);
         CardInfo info = Card("Raider", 1, 1); info.traits.Add(trait);
-        PlayableCard raider = Put(info, board.opponentSlots[1]);
+        PlayableCard raider = Game.Play(info, board.opponentSlots[1]);
         Game.Run(Turns.DoCombatPhase(false));
         Game.Run(Turns.DoTurnEnd(false));
         Assert.Equal(sacked, board.opponentSlots[1].Card == null);
@@ -218,7 +212,7 @@ public class SigilTests3
     {
         BoardManager board = Game.Battle();
         for (int i = 0; i < side; i++) Piles.SideDeck.AddCard(Card("Side"));
-        PlayableCard card = Put(With(Card("Flitter"), FTN.Flitting.ability), board.playerSlots[0]);
+        PlayableCard card = Game.Play(With(Card("Flitter"), FTN.Flitting.ability), board.playerSlots[0]);
         Game.Run(card.Die(false));
         Assert.Equal(after, Piles.SideDeck.CardsInDeck);
         Assert.Equal(after > 0, Piles.SideDeck.Cards.Any(c => c.name == "Flitter"));
@@ -231,7 +225,7 @@ public class SigilTests3
         GameCard("Squirrel");
         Piles.SideDeck.AddCard(Card("Side"));
         CardInfo disguise = Card("Squirrel"); disguise.specialAbilities.Add(FTN.PlayDead.ability);
-        Game.Run(Put(disguise, board.playerSlots[0]).Die(false));
+        Game.Run(Game.Play(disguise, board.playerSlots[0]).Die(false));
         CardInfo hidden = Piles.SideDeck.Cards.Last();
         Assert.Equal("Squirrel", hidden.name);
         Assert.Contains(FTN.PlayDead.ability, hidden.SpecialAbilities);
@@ -241,7 +235,7 @@ public class SigilTests3
     public void BoggartSharesItsGainedSigilsWithSquirrels()
     {
         BoardManager board = Game.Battle();
-        PlayableCard squirrel = Put(GameCard("Squirrel"), board.playerSlots[1]);
+        PlayableCard squirrel = Game.Play(GameCard("Squirrel"), board.playerSlots[1]);
         PlayableCard boggart = Game.Play("FTN_Boggart", board.playerSlots[0]);
         boggart.AddTemporaryMod(new CardModificationInfo(Ability.Strafe));
         boggart.GetComponent<FTN.ShareWithSquirrels>().ManagedUpdate();
@@ -257,9 +251,9 @@ public class SigilTests3
         GameCard("Trap");
         CardInfo maker = CardLoader.GetCardByName("FTN_Machination");
         if (trap != null) maker.extensionTable["TrapmakerTrapOverride"] = trap;
-        Put(maker, board.playerSlots[0]);
-        Put(Card("Foe"), board.opponentSlots[2]);
-        Put(Card("Blocked"), board.playerSlots[3]); Put(Card("Foe2"), board.opponentSlots[3]);
+        Game.Play(maker, board.playerSlots[0]);
+        Game.Play(Card("Foe"), board.opponentSlots[2]);
+        Game.Play(Card("Blocked"), board.playerSlots[3]); Game.Play(Card("Foe2"), board.opponentSlots[3]);
         Game.Run(Turns.DoTurnEnd(true));
         Assert.Equal(made, board.playerSlots[2].Card?.Info.name);
         Assert.Null(board.playerSlots[1].Card);
@@ -271,7 +265,7 @@ public class SigilTests3
     {
         BoardManager board = Game.Battle();
         PlayableCard shog = Game.Play("FTN_Shoggoth", board.playerSlots[0]);
-        Put(With(Card("Prey", 2, 3), FTN.Sack.ability, FTN.Restless.ability), board.opponentSlots[1]);
+        Game.Play(With(Card("Prey", 2, 3), FTN.Sack.ability, FTN.Restless.ability), board.opponentSlots[1]);
         var unknowable = shog.GetComponent<FTN.Unknowable>();
         board.playerTarget = board.opponentSlots[1];
         Assert.True(unknowable.CanActivate());
@@ -280,7 +274,7 @@ public class SigilTests3
         Assert.Equal((2, 5), (shog.Attack, shog.Health));
         Assert.True(shog.HasAbility(FTN.Sack.ability));
         Assert.False(shog.HasAbility(FTN.Restless.ability));
-        Put(Card("Next"), board.opponentSlots[2]);
+        Game.Play(Card("Next"), board.opponentSlots[2]);
         Assert.False(unknowable.CanActivate());
     }
 
@@ -290,10 +284,10 @@ public class SigilTests3
         BoardManager board = Game.Battle();
         PlayableCard shog = Game.Play("FTN_Shoggoth", board.playerSlots[0]);
         CardInfo rock = Card("Rock", 0, 5); rock.traits.Add(Trait.Terrain);
-        Put(rock, board.opponentSlots[1]);
+        Game.Play(rock, board.opponentSlots[1]);
         var unknowable = shog.GetComponent<FTN.Unknowable>();
         Assert.False(unknowable.CanActivate());
-        Put(Card("Prey"), board.opponentSlots[2]);
+        Game.Play(Card("Prey"), board.opponentSlots[2]);
         board.playerTarget = board.opponentSlots[1];
         Game.Run(unknowable.Activate());
         Assert.NotNull(board.opponentSlots[1].Card);

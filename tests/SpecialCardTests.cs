@@ -16,13 +16,6 @@ public class SpecialCardTests
         return info;
     }
 
-    static PlayableCard Put(CardInfo info, CardSlot slot)
-    {
-        PlayableCard card = PlayableCard.Spawn(info, !slot.IsPlayerSlot);
-        Game.Run(Singleton<BoardManager>.Instance.ResolveCardOnBoard(card, slot));
-        return card;
-    }
-
     [Theory]
     [InlineData(false, false, 3)]
     [InlineData(true, false, 4)]
@@ -43,7 +36,7 @@ public class SpecialCardTests
         PlayableCard minotaur = Game.Play("FTN_Minotaur", board.playerSlots[0]);
         CardInfo strafer = (CardInfo)CardLoader.GetCardByName("FTN_Miasma").Clone();
         strafer.AddAbilities(Ability.SkeletonStrafe);
-        Put(strafer, board.opponentSlots[0]);
+        Game.Play(strafer, board.opponentSlots[0]);
         Assert.Equal(4, minotaur.Attack);
     }
 
@@ -53,7 +46,7 @@ public class SpecialCardTests
     public void DeadEndCardRefusesToAttackItsWall(string defender, bool blocked)
     {
         BoardManager board = Game.Battle();
-        PlayableCard minotaur = Put(With("FTN_Minotaur", DeadEnd.ability, "DeadEndOverride", "FTN_Wall"), board.playerSlots[0]);
+        PlayableCard minotaur = Game.Play(With("FTN_Minotaur", DeadEnd.ability, "DeadEndOverride", "FTN_Wall"), board.playerSlots[0]);
         Game.Play(defender, board.opponentSlots[0]);
         Assert.Equal(blocked, minotaur.AttackIsBlocked(board.opponentSlots[0]));
     }
@@ -64,7 +57,7 @@ public class SpecialCardTests
         BoardManager board = Game.Battle();
         PlayableCard first = Game.Play("FTN_Raze", board.opponentSlots[0]);
         PlayableCard own = Game.Play("FTN_Raze", board.playerSlots[1]);
-        Put(With("FTN_Raze", Inferno.ability), board.playerSlots[0]);
+        Game.Play(With("FTN_Raze", Inferno.ability), board.playerSlots[0]);
         PlayableCard later = Game.Play("FTN_Raze", board.opponentSlots[1]);
         Util.TryFindAbility("Burning", out Ability burning);
         Assert.True(first.HasAbility(burning));
@@ -78,7 +71,7 @@ public class SpecialCardTests
     public void InfernoIgnitesOnlyOnItsOwnSideUpkeep(bool playerUpkeep, bool ignited)
     {
         BoardManager board = Game.Battle();
-        Put(With("FTN_Raze", Inferno.ability), board.opponentSlots[0]);
+        Game.Play(With("FTN_Raze", Inferno.ability), board.opponentSlots[0]);
         PlayableCard foe = PlayableCard.Spawn(CardLoader.GetCardByName("FTN_Raze"));
         Game.Run(board.AssignCardToSlot(foe, board.playerSlots[2], resolveTriggers: false));
         Game.Run(Singleton<TurnManager>.Instance.DoUpkeepPhase(playerUpkeep));
@@ -91,7 +84,7 @@ public class SpecialCardTests
     {
         BoardManager board = Game.Battle();
         PlayableCard foe = Game.Play("FTN_Raze", board.playerSlots[1]);
-        PlayableCard omen = Put(With("FTN_Raze", Omen.ability), board.playerSlots[3]);
+        PlayableCard omen = Game.Play(With("FTN_Raze", Omen.ability), board.playerSlots[3]);
         Game.Run(board.AssignCardToSlot(omen, board.opponentSlots[1]));
         Assert.NotNull(foe.GetComponent<DoomMark>());
     }
@@ -100,7 +93,7 @@ public class SpecialCardTests
     public void HollowHuntStopsAfterThreeTenants()
     {
         BoardManager board = Game.Battle(5);
-        Put(With("FTN_Raze", HollowHunt.ability, "FTN_Tenants", "FTN_Wickerthings"), board.playerSlots[0]);
+        Game.Play(With("FTN_Raze", HollowHunt.ability, "FTN_Tenants", "FTN_Wickerthings"), board.playerSlots[0]);
         for (int i = 0; i < 4; i++) Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(true));
         Assert.Equal(3, board.CardsOnBoard.Count(c => c.Info.name == "FTN_Wickerthings"));
     }
@@ -110,7 +103,7 @@ public class SpecialCardTests
     {
         BoardManager board = Game.Battle();
         PlayableCard[] foes = board.opponentSlots.Select(s => Game.Play("FTN_Raze", s)).ToArray();
-        PlayableCard omen = Put(With("FTN_Raze", Omen.ability), board.playerSlots[0]);
+        PlayableCard omen = Game.Play(With("FTN_Raze", Omen.ability), board.playerSlots[0]);
         Game.Run(board.AssignCardToSlot(omen, board.playerSlots[2]));
         Assert.Equal(new[] { false, true, true, false }, foes.Select(f => f.GetComponent<DoomMark>() != null));
     }
@@ -127,7 +120,7 @@ public class SpecialCardTests
     public void HollowHuntReleasesOneTenantAtItsSideTurnEnd()
     {
         BoardManager board = Game.Battle();
-        Put(With("FTN_Raze", HollowHunt.ability, "FTN_Tenants", "FTN_Wickerthings"), board.playerSlots[0]);
+        Game.Play(With("FTN_Raze", HollowHunt.ability, "FTN_Tenants", "FTN_Wickerthings"), board.playerSlots[0]);
         Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(false));
         Assert.Single(board.CardsOnBoard);
         Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(true));
@@ -140,7 +133,7 @@ public class SpecialCardTests
     public void HollowHuntReleasesUpToThreeTenantsWhenItDies(bool sacrifice, int tenants)
     {
         BoardManager board = Game.Battle(5);
-        PlayableCard hunt = Put(With("FTN_Raze", HollowHunt.ability, "FTN_Tenants", "FTN_Wickerthings"), board.playerSlots[0]);
+        PlayableCard hunt = Game.Play(With("FTN_Raze", HollowHunt.ability, "FTN_Tenants", "FTN_Wickerthings"), board.playerSlots[0]);
         Game.Run(hunt.Die(sacrifice));
         Assert.Equal(tenants, board.CardsOnBoard.Count(c => c.Info.name == "FTN_Wickerthings"));
     }
@@ -151,7 +144,7 @@ public class SpecialCardTests
     public void ReprisalStrikesAgainOnlyOutsideItsOpposingSlot(int slot, int damage)
     {
         BoardManager board = Game.Battle();
-        PlayableCard reprisal = Put(With("FTN_Raze", Reprisal.ability), board.playerSlots[0]);
+        PlayableCard reprisal = Game.Play(With("FTN_Raze", Reprisal.ability), board.playerSlots[0]);
         PlayableCard target = Game.Play("FTN_Wall", board.opponentSlots[slot]);
         Game.Run(target.TakeDamage(1, reprisal));
         Assert.Equal(damage, target.Status.damageTaken);
@@ -167,7 +160,7 @@ public class SpecialCardTests
         ModdedSaveManager.RunState.SetValue("FTN", "SixHorns_Witnessed", seen);
         CardInfo info = With("FTN_Raze", Witness.ability, "WitnessOverride", "FTN_Gaze");
         RunState.Run.playerDeck.AddCard(info);
-        PlayableCard witness = Put(info, board.playerSlots[0]);
+        PlayableCard witness = Game.Play(info, board.playerSlots[0]);
         Game.Run(Game.Play("FTN_Wall", board.playerSlots[1]).Sacrifice());
         Assert.Equal(form, witness.Info.name);
         Assert.Equal(form, RunState.Run.playerDeck.Cards.Single().name);
@@ -178,7 +171,7 @@ public class SpecialCardTests
     {
         BoardManager board = Game.Battle();
         ModdedSaveManager.RunState.SetValue("FTN", "SixHorns_Witnessed", 5);
-        PlayableCard witness = Put(With("FTN_Raze", Witness.ability), board.playerSlots[0]);
+        PlayableCard witness = Game.Play(With("FTN_Raze", Witness.ability), board.playerSlots[0]);
         Game.Run(Game.Play("FTN_Wall", board.playerSlots[1]).Sacrifice());
         Assert.Equal("FTN_Raze", witness.Info.name);
         Assert.Equal(6, ModdedSaveManager.RunState.GetValueAsInt("FTN", "SixHorns_Witnessed"));
