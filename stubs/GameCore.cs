@@ -408,7 +408,8 @@ namespace DiskCardGame
             if (Dead || dying) yield break;
             dying = true;
             CardSlot slot = Slot;
-            // The dying card is still on the board while its own death triggers run.
+            // The board lets go of the dying card before its own death triggers run; the card still knows its slot.
+            if (slot != null && slot.Card == this) slot.Card = null;
             if (TriggerHandler.RespondsToTrigger(Trigger.Die, wasSacrifice, killer)) yield return TriggerHandler.OnTrigger(Trigger.Die, wasSacrifice, killer);
             Dead = true;
             if (Singleton<GlobalTriggerHandler>.Instance != null)
@@ -567,7 +568,6 @@ namespace DiskCardGame
             if (card.Slot != null) card.Slot.Card = null;
             card.Slot = slot;
             slot.Card = card;
-            card.OpponentCard = !slot.IsPlayerSlot;
             tweenCompleteCallback?.Invoke();
             if (resolveTriggers && Singleton<GlobalTriggerHandler>.Instance != null)
                 yield return Singleton<GlobalTriggerHandler>.Instance.TriggerCardsOnBoard(Trigger.OtherCardAssignedToSlot, false, card);

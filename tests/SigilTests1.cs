@@ -220,7 +220,7 @@ public class SigilTests1
     }
 
     [Theory]
-    [InlineData(2, false, 1)]
+    [InlineData(2, false, 2)]
     [InlineData(4, true, 0)]
     public void ReleaseTenantsSpillsOnlyIntoFreeSlotsAndNotWhenSacrificed(int width, bool sacrifice, int tenants)
     {

@@ -309,6 +309,7 @@ public class SigilTests3
     [Fact]
     public void RememberedCardNameWrithesWhenShown()
     {
+        Game.Start();
         var shown = new UnityEngine.GameObject("Card").AddComponent<CardDisplayer3D>();
         var text = (TMPro.TextMeshPro)typeof(CardDisplayer3D).GetField("nameText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(shown);
         shown.SetName("PLAIN");
@@ -319,19 +320,19 @@ public class SigilTests3
     }
 
     [Fact]
-    public void RearmTrapKilledByAFoeIsSetAgainOnceItsSlotIsEmpty()
+    public void RearmTrapKilledByAFoeIsSetAgainButNotOnASacrificeOrAnAllysBlow()
     {
         BoardManager board = Game.Battle();
         GameCard("Trap");
-        PlayableCard trap = Game.Play("FTN_RearmingTrap", board.playerSlots[1]);
-        PlayableCard foe = Game.Play("FTN_Lycan", board.opponentSlots[1]);
-        var rearm = trap.GetComponent<FTN.RearmTrap>();
-        Assert.False(rearm.RespondsToDie(true, foe) || rearm.RespondsToDie(false, null) || rearm.RespondsToDie(false, trap));
-        Assert.True(rearm.RespondsToDie(false, foe));
-        IEnumerator death = rearm.OnDie(false, foe);
-        death.MoveNext();
-        trap.UnassignFromSlot();
-        Game.Run(death);
+        PlayableCard ally = Game.Play(Card("Ally"), board.playerSlots[0]);
+        Game.Play(Card("Foe"), board.opponentSlots[1]);
+        Game.Play("FTN_RearmingTrap", board.playerSlots[1]);
+        Game.Run(Turns.CombatPhaseManager.SlotAttackSequence(board.opponentSlots[1]));
         Assert.Equal("Trap", board.playerSlots[1].Card?.Info.name);
+        foreach (System.Func<PlayableCard, IEnumerator> death in new System.Func<PlayableCard, IEnumerator>[] { t => t.Sacrifice(), t => t.TakeDamage(1, ally), t => t.Die(false) })
+        {
+            Game.Run(death(Game.Play("FTN_RearmingTrap", board.playerSlots[2])));
+            Assert.Null(board.playerSlots[2].Card);
+        }
     }
 }
