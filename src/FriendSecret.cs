@@ -4,7 +4,7 @@
  * appearance glows until it is clicked on the board, and the click adds the egg. With the egg in
  * the deck, encounter building asks SecretBattle to start the Friend battle and, if it does, has
  * the Friend played on the first turn. That battle's cleanup patch changes the deck before the
- * game's own cleanup.
+ * game's own cleanup and shows the usual opponent again.
  */
 using System.Collections;
 using DiskCardGame;
@@ -150,7 +150,7 @@ namespace FTN
         }
     }
 
-    // The egg is taken either way, and a won battle gives the Friend in its place.
+    // The egg is taken either way, a won battle gives the Friend in its place, and the usual opponent returns.
     [HarmonyPatch(typeof(TurnManager), "CleanupPhase")]
     internal static class FriendSecret_Outcome
     {
@@ -164,6 +164,10 @@ namespace FTN
                 // game's own cleanup runs.
                 deck.RemoveCardByName(FriendSecret.EggName);
                 if (SecretBattle.PlayerWon(__instance)) deck.AddCard(CardLoader.GetCardByName(FriendSecret.FriendName));
+                // The usual opponent shows again, and a later Friend battle brings the Friend anew.
+                foreach (Renderer renderer in FriendSecret.hiddenLeshy) renderer.enabled = true;
+                FriendSecret.hiddenLeshy.Clear();
+                FriendSecret.friendArrived = false;
             }
             yield return __result;
         }

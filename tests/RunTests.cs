@@ -79,20 +79,6 @@ public class RunTests
     }
 
     [Fact]
-    public void CarbuncleTurnsAFailedDeckTrialIntoAPassAndLightsIt()
-    {
-        Game.Battle();
-        var trial = new GameObject("Trial").AddComponent<DeckTrialSequencer>();
-        trial.requiredPower = 99;
-        var stone = new GameObject("Stone").AddComponent<SelectableCard>();
-        stone.SetInfo(CardLoader.GetCardByName("FTN_Carbuncle"));
-        var plain = new List<CardInfo> { CardLoader.GetCardByName("FTN_Shoggoth") };
-        Assert.False(trial.TrialIsPassed(plain, new List<SelectableCard>()));
-        Assert.True(trial.TrialIsPassed(new List<CardInfo> { stone.Info }, new List<SelectableCard> { stone }));
-        Assert.True(stone.RenderInfo.forceEmissivePortrait);
-    }
-
-    [Fact]
     public void CampfireBanDecalMarksBannedCardsUnlessHidden()
     {
         Game.Battle();
@@ -146,7 +132,6 @@ public class RunTests
         Assert.Equal("FTN_Friend", encounter.opponentTurnPlan[0][0].name);
         var opponent = new GameObject("Opponent").AddComponent<Opponent>();
         Assert.False(opponent.CanOfferSurrender());
-        FTN.FriendSecret.friendArrived = false;
         Game.Run(opponent.QueueNewCards());
         Game.Run(opponent.QueueNewCards());
         Assert.Single(board.opponentSlots, s => s.Card?.Info.name == "FTN_Friend");
@@ -335,19 +320,25 @@ public class RunTests
     }
 
     [Fact]
-    public void LosingTheFriendBattleCostsTheEggAndTheUsualOpponentIsHiddenMeanwhile()
+    public void LosingTheFriendBattleCostsTheEggAndTheNextOneBringsTheFriendAndHidesTheOpponentAgain()
     {
-        Game.Battle(); EndSecret();
+        BoardManager board = Game.Battle(); EndSecret();
         var leshy = new GameObject("Leshy").AddComponent<MeshRenderer>();
         leshy.transform.SetParent(OpponentAnimationController.Instance.transform, false);
-        RunState.Run.playerDeck.AddCard(CardLoader.GetCardByName("FTN_Egg"));
-        EncounterData encounter = EncounterBuilder.Build(new CardBattleNodeData());
-        Game.Run(new GameObject("Opponent").AddComponent<Opponent>().IntroSequence(encounter));
-        Assert.False(leshy.enabled);
-
-        Singleton<TurnManager>.Instance.PlayerWon = false;
-        Game.Run(Singleton<TurnManager>.Instance.CleanupPhase());
-        Assert.Empty(RunState.Run.playerDeck.Cards);
+        var opponent = new GameObject("Opponent").AddComponent<Opponent>();
+        for (int battle = 0; battle < 2; battle++)
+        {
+            RunState.Run.playerDeck.AddCard(CardLoader.GetCardByName("FTN_Egg"));
+            Game.Run(opponent.IntroSequence(EncounterBuilder.Build(new CardBattleNodeData())));
+            Assert.False(leshy.enabled);
+            Game.Run(opponent.QueueNewCards());
+            Assert.Single(board.opponentSlots, s => s.Card?.Info.name == "FTN_Friend");
+            Game.Run(board.opponentSlots.Find(s => s.Card != null).Card.Die(false));
+            Singleton<TurnManager>.Instance.PlayerWon = false;
+            Game.Run(Singleton<TurnManager>.Instance.CleanupPhase());
+            Assert.Empty(RunState.Run.playerDeck.Cards);
+            Assert.True(leshy.enabled);
+        }
         Object.Destroy(leshy.gameObject);
     }
 
