@@ -211,6 +211,8 @@ internal class AbsorbedSigils : MonoBehaviour
             int shown = orbiters.Count(o => o.Ability == orbiter.Ability);
             if (held >= shown) continue;
             if (orbiter.Icon != null) Destroy(orbiter.Icon.gameObject);
+            Destroy(orbiter.Body);
+            Destroy(orbiter.Halo);
             orbiters.RemoveAt(i);
             // Once the last icon of a sigil is gone, the sigil is taken out of hiddenAbilities and
             // the card is rendered again.

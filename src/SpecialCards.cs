@@ -172,7 +172,7 @@ namespace FTN
         /// Rebuilt on each call, so slots filled by earlier releases drop out.
         /// </summary>
         List<CardSlot> FreeSlots() =>
-            BoardManager.Instance.GetSlots(!PlayableCard.OpponentCard).Where(s => s.Card == null).ToList();
+            BoardManager.Instance.GetSlots(PlayableCard.OpponentCard).Where(s => s.Card == null).ToList();
 
         List<CardInfo> Tenants() => Util.CardsFromNames(Util.Prop(PlayableCard.Info, "FTN_Tenants"));
 

@@ -293,9 +293,14 @@ internal static class TotemCarvings_Rulebook
         bool totemic = card != null && __instance.Ability == TotemCarvings.Totemic && TotemCarvings.IsTotemPole(card.Info);
 
         TotemCarvings.RulebookIcon = totemic ? TotemCarvings.Icon(TotemCarvings.Current().Icon) : null;
-        if (totemic)
-            DiskCardGame.AbilitiesUtil.GetInfo(TotemCarvings.Totemic).SetRulebookDescription(TotemCarvings.Description());
+        // The Totemic sigil's own wording is kept aside, so other cards' Totemic pages get it back.
+        AbilityInfo info = DiskCardGame.AbilitiesUtil.GetInfo(TotemCarvings.Totemic);
+        if (original == null)
+            original = info.rulebookDescription;
+        info.SetRulebookDescription(totemic ? TotemCarvings.Description() : original);
     }
+
+    private static string original;
 }
 
 [HarmonyPatch(typeof(RuleBookController), "SetShown")]

@@ -116,15 +116,18 @@ public class SpecialCardTests
         Assert.Equal("FTN_Gaze", Singleton<PlayerHand>.Instance.CardsInHand.Single().Info.name);
     }
 
-    [Fact]
-    public void HollowHuntReleasesOneTenantAtItsSideTurnEnd()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void HollowHuntReleasesOneTenantOnTheOtherSideAtItsSideTurnEnd(bool player)
     {
         BoardManager board = Game.Battle();
-        Game.Play(With("FTN_Raze", HollowHunt.ability, "FTN_Tenants", "FTN_Wickerthings"), board.playerSlots[0]);
-        Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(false));
+        Game.Play(With("FTN_Raze", HollowHunt.ability, "FTN_Tenants", "FTN_Wickerthings"), board.GetSlots(player)[0]);
+        Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(!player));
         Assert.Single(board.CardsOnBoard);
-        Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(true));
-        Assert.Equal(new[] { "FTN_Raze", "FTN_Wickerthings" }, board.playerSlots.Where(s => s.Card != null).Select(s => s.Card.Info.name));
+        Game.Run(Singleton<TurnManager>.Instance.DoTurnEnd(player));
+        Assert.Equal(new[] { "FTN_Raze" }, board.GetSlots(player).Where(s => s.Card != null).Select(s => s.Card.Info.name));
+        Assert.Equal(new[] { "FTN_Wickerthings" }, board.GetSlots(!player).Where(s => s.Card != null).Select(s => s.Card.Info.name));
     }
 
     [Theory]
