@@ -21,7 +21,7 @@ internal static class Gargoyle
 		//Creates the card with attack/health and name and description
 		CardInfo cardInfo = CardTools.New("FTN_Gargoyle", "Gargoyle", 3, 3, "The Gargoyle is hungry for stone. Flesh will not suffice.");
 		//Sets the cards complexity, since complete vanilla is all I know, it should always be 0
-		cardInfo.SetCardComplexity(0);
+		cardInfo.SetCardComplexity(CardComplexity.Vanilla);
 		//Sets the cost of the card, where the first number is either blood or bone cost, either is second. the third is the energy/blood cost and the fourth is it's unique gem cost
 		cardInfo.SetCost(1, 0, 0);
 		//Sets the cards metacategories, basically what game mode it can show up in. GBC for Curio cards, RFG for Rare Form

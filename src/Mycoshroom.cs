@@ -17,7 +17,7 @@ internal static class Mycoshroom
 		//Creates the card with attack/health and name and description
 		CardInfo cardInfo = CardTools.New("FTN_Mycoshroom", "Mycoshroom", 0, 1);
 		//Sets the cards complexity, since complete vanilla is all I know, it should always be 0
-		cardInfo.SetCardComplexity(0);
+		cardInfo.SetCardComplexity(CardComplexity.Vanilla);
 		//Shelled
 		cardInfo.AddTraits(Trait.Hefty);
 		//Sets the sigils (and special sigils) of the card		

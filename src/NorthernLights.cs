@@ -15,7 +15,7 @@ internal static class NorthernLights
 		//Creates the card with attack/health and name and description
 		CardInfo cardInfo = CardTools.New("FTN_NorthernLights", "Northern Lights", 0, 5, "Few are lucky enough to view such a spectacle.");
 		//Sets the cards complexity, since complete vanilla is all I know, it should always be 0
-		cardInfo.SetCardComplexity(0);
+		cardInfo.SetCardComplexity(CardComplexity.Vanilla);
 		//Weird
 		cardInfo.AddSpecialAbilities(ShiftOnDraw.ability);
 		//Sets the appearance of the card, and their default class

@@ -18,7 +18,7 @@ internal static class OldDebt
 		//Creates the card with attack/health and name and description
 		CardInfo cardInfo = CardTools.New("FTN_OldDebt", "Old Debt", 0, 1, "This... is not one of mine.");
 		//Sets the cards complexity, since complete vanilla is all I know, it should always be 0
-		cardInfo.SetCardComplexity(0);
+		cardInfo.SetCardComplexity(CardComplexity.Vanilla);
 		//Sets the appearance of the card, and their default class
 		cardInfo.AddAppearances(CardAppearanceBehaviour.Appearance.RareCardBackground);
 		//Once Per Deck

@@ -14,7 +14,7 @@ internal static class Raze
 		//Creates the card with attack/health and name and description
 		CardInfo cardInfo = CardTools.New("FTN_Raze", "Raze", 1, 1);
 		//Sets the cards complexity, since complete vanilla is all I know, it should always be 0
-		cardInfo.SetCardComplexity(0);
+		cardInfo.SetCardComplexity(CardComplexity.Vanilla);
 		//Sets the appearance of the card, and their default class
 		cardInfo.AddAppearances(CardAppearanceBehaviour.Appearance.RareCardBackground);
 		//Adds the art of the card, make sure they are both either .png or .gif
