@@ -40,7 +40,7 @@ namespace FTN
 
         //The side card this run actually met, else a guess from the save.
         internal static string SideName =>
-            seenSide != null && (object)seenRun == RunState.Run ? seenSide
+            seenSide != null && seenRun == RunState.Run ? seenSide
             : StoryEventsData.EventCompleted(StoryEvent.BeeMayHaveBeenEncountered) ? "Bee"
             : AscensionSaveData.Data != null && AscensionSaveData.Data.ChallengeIsActive(AscensionChallenge.AquaticSquirrels) ? "AquaSquirrel"
             : "Squirrel";

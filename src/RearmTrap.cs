@@ -79,7 +79,7 @@ namespace FTN
 		[HarmonyPrefix]
 		static bool Prefix(SteelTrap __instance, ref IEnumerator __result)
 		{
-			PlayableCard card = ((Component)__instance).GetComponent<PlayableCard>();
+			PlayableCard card = __instance.GetComponent<PlayableCard>();
 			// Other cards, and the 2D board, run SteelTrap's own OnTakeDamage.
 			if (card == null || card.Info.name != RearmTrap.TrapName || !(Singleton<BoardManager>.Instance is BoardManager3D)) return true;
 			__result = RearmTrap.Snap(card);
@@ -94,7 +94,7 @@ namespace FTN
 		[HarmonyPrefix]
 		static bool Prefix(SteelTrap __instance, PlayableCard __1, ref bool __result)
 		{
-			PlayableCard card = ((Component)__instance).GetComponent<PlayableCard>();
+			PlayableCard card = __instance.GetComponent<PlayableCard>();
 			// Setting the result to false and skipping the original stops the response only for
 			// this trap when no killer is given.
 			if (card != null && card.Info.name == RearmTrap.TrapName && __1 == null)

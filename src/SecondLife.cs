@@ -16,8 +16,7 @@ namespace FTN
 
         public static void Init()
         {
-            var info = SpecialTriggeredAbilityManager.Add("FTN", "SecondLife", typeof(SecondLife));
-            ability = info.Id;
+            ability = SpecialTriggeredAbilityManager.Add("FTN", "SecondLife", typeof(SecondLife)).Id;
         }
 
         public override bool RespondsToDie(bool wasSacrifice, PlayableCard killer)

@@ -15,8 +15,7 @@ namespace FTN
 
         public static void Init()
         {
-            var info = SpecialTriggeredAbilityManager.Add("FTN", "ShareWithSquirrels", typeof(ShareWithSquirrels));
-            ability = info.Id;
+            ability = SpecialTriggeredAbilityManager.Add("FTN", "ShareWithSquirrels", typeof(ShareWithSquirrels)).Id;
         }
 
         public override void ManagedUpdate()

@@ -18,8 +18,7 @@ namespace FTN
 
         public static void Init()
         {
-            var info = SpecialTriggeredAbilityManager.Add("FTN", "ShiftOnDraw", typeof(ShiftOnDraw));
-            ability = info.Id;
+            ability = SpecialTriggeredAbilityManager.Add("FTN", "ShiftOnDraw", typeof(ShiftOnDraw)).Id;
         }
 
         public override bool RespondsToDrawn()

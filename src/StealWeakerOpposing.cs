@@ -27,8 +27,7 @@ namespace FTN
 
         public static void Init()
         {
-            var info = SpecialTriggeredAbilityManager.Add("FTN", "StealWeakerOpposing", typeof(StealWeakerOpposing));
-            ability = info.Id;
+            ability = SpecialTriggeredAbilityManager.Add("FTN", "StealWeakerOpposing", typeof(StealWeakerOpposing)).Id;
         }
 
         /// <summary>

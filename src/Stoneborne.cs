@@ -45,8 +45,7 @@ namespace FTN
 
         public static void Init()
         {
-            var info = SpecialTriggeredAbilityManager.Add("FTN", "Stoneborne", typeof(Stoneborne));
-            ability = info.Id;
+            ability = SpecialTriggeredAbilityManager.Add("FTN", "Stoneborne", typeof(Stoneborne)).Id;
         }
 
         internal static bool IsStoneborne(PlayableCard card)
