@@ -96,8 +96,8 @@ internal class AbsorbedSigils : MonoBehaviour
         halo.transform.localPosition = new Vector3(0f, 0f, 0.01f);
         halo.transform.localRotation = Quaternion.identity;
         halo.transform.localScale = Vector3.one * HaloSize;
-        var glowMaterial = new Material(Shader()) { mainTexture = glow, color = new Color(colour.r, colour.g, colour.b, HaloAlpha) };
-        halo.GetComponent<MeshRenderer>().material = glowMaterial;
+        var haloMaterial = new Material(Shader()) { mainTexture = glow, color = new Color(colour.r, colour.g, colour.b, HaloAlpha) };
+        halo.GetComponent<MeshRenderer>().material = haloMaterial;
 
         // Starts invisible; LateUpdate scales it up over GrowTime, counted from Born.
         icon.transform.localScale = Vector3.zero;
@@ -106,7 +106,7 @@ internal class AbsorbedSigils : MonoBehaviour
             Ability = sigil,
             Icon = icon.transform,
             Body = body,
-            Halo = glowMaterial,
+            Halo = haloMaterial,
             Born = Time.time,
             Phase = Random.Range(0f, 2f * Mathf.PI),
         });
@@ -145,7 +145,7 @@ internal class AbsorbedSigils : MonoBehaviour
         var mesh = face.GetComponent<MeshFilter>();
         Vector3 meshSize = mesh != null && mesh.sharedMesh != null ? mesh.sharedMesh.bounds.size : Vector3.one;
         Vector3 scale = faceTransform.lossyScale;
-        float[] assize =
+        float[] sizes =
         {
             Mathf.Abs(meshSize.x * scale.x),
             Mathf.Abs(meshSize.y * scale.y),
@@ -154,7 +154,7 @@ internal class AbsorbedSigils : MonoBehaviour
         Vector3[] axis = { faceTransform.right, faceTransform.up, faceTransform.forward };
         // t picks the thinnest world size as the face normal, and a and b are the other two axes.
         // Example: sizes 1.2, 1.8 and 0.01 give t = 2, a = 0 and b = 1.
-        int t = assize[0] <= assize[1] && assize[0] <= assize[2] ? 0 : assize[1] <= assize[2] ? 1 : 2;
+        int t = sizes[0] <= sizes[1] && sizes[0] <= sizes[2] ? 0 : sizes[1] <= sizes[2] ? 1 : 2;
         int a = t == 0 ? 2 : 0;
         int b = t == 1 ? 2 : 1;
 
@@ -167,7 +167,7 @@ internal class AbsorbedSigils : MonoBehaviour
 
         // orbit, the shorter in-plane size, scales both the lift and the icon size; dividing by
         // parent later turns the wanted world size into a local scale, using the card's x scale.
-        float orbit = Mathf.Min(assize[a], assize[b]);
+        float orbit = Mathf.Min(sizes[a], sizes[b]);
         float parent = Mathf.Max(card.transform.lossyScale.x, 0.0001f);
         Quaternion orientation = Quaternion.LookRotation(-away, axis[b]);
         Color colour = ShoggothEmission.Colour();
@@ -183,16 +183,16 @@ internal class AbsorbedSigils : MonoBehaviour
             // Traces an ellipse that reaches 1.12 times the face's half-width and half-height, so
             // icons pass just outside its edges, raised along away by 0.16 to 0.28 times orbit.
             o.Icon.position = centre
-                + axis[a] * Mathf.Cos(angle) * assize[a] * 0.5f * Reach
-                + axis[b] * Mathf.Sin(angle) * assize[b] * 0.5f * Reach
+                + axis[a] * Mathf.Cos(angle) * sizes[a] * 0.5f * Reach
+                + axis[b] * Mathf.Sin(angle) * sizes[b] * 0.5f * Reach
                 + away * heave;
             // Rolls up to 8 degrees each way around away, on top of the facing orientation.
             o.Icon.rotation = Quaternion.AngleAxis(Mathf.Sin(Time.time * 1.3f + o.Phase) * Roll, away) * orientation;
             float age = Mathf.Clamp01((Time.time - o.Born) / GrowTime);
             // SmoothStep plus a sine bump overshoots before settling: at age 0.8 the factor is
             // about 0.896 + 0.147 = 1.04, and at age 1 it is exactly 1.
-            float icon = orbit * IconSize * (Mathf.SmoothStep(0f, 1f, age) + 0.25f * Mathf.Sin(age * Mathf.PI));
-            o.Icon.localScale = Vector3.one * icon / parent;
+            float size = orbit * IconSize * (Mathf.SmoothStep(0f, 1f, age) + 0.25f * Mathf.Sin(age * Mathf.PI));
+            o.Icon.localScale = Vector3.one * size / parent;
             o.Body.color = colour;
             o.Halo.color = haloColour;
         }

@@ -109,8 +109,7 @@ public class BuerLegsAppearance : CardAppearanceBehaviour {
 	// Finds the glow sprite matching the mouth the face is showing, loading each file only once.
 	private Sprite GlowFor(Sprite current) {
 		if (current == null) return null;
-		List<CharacterFace.EmotionSprites> each = emotions;
-		foreach (var pair in each) {
+		foreach (var pair in emotions) {
 			// Neutral pairs are skipped, so a neutral mouth gets no glow unless the same sprite
 			// also belongs to another emotion's pair.
 			if (pair.emotion == Emotion.Neutral) continue;
@@ -136,17 +135,17 @@ public class BuerLegsAppearance : CardAppearanceBehaviour {
 
 	// Places the legs at the centre of the body's sprite, a hair in front of it.
 	private static GameObject AttachLegs(GameObject portraitObj) {
-		var back = portraitObj.transform.Find("Anim/Body").GetComponent<SpriteRenderer>();
-		var pivot = back.sprite.bounds.center;
-		var legsObj = new GameObject("FTN_Legs") { layer = back.gameObject.layer };
-		legsObj.transform.SetParent(back.transform, false);
-		legsObj.transform.localPosition = new Vector3(pivot.x, pivot.y, 0.01f);
-		var sprite = legsObj.AddComponent<SpriteRenderer>();
+		var body = portraitObj.transform.Find("Anim/Body").GetComponent<SpriteRenderer>();
+		var centre = body.sprite.bounds.center;
+		var legsObj = new GameObject("FTN_Legs") { layer = body.gameObject.layer };
+		legsObj.transform.SetParent(body.transform, false);
+		legsObj.transform.localPosition = new Vector3(centre.x, centre.y, 0.01f);
+		var legsRenderer = legsObj.AddComponent<SpriteRenderer>();
 		// Uses the body sprite's pixels-per-unit so the legs texture scales like the body art. The
 		// sorting values are copied so the legs draw alongside the body.
-		sprite.sprite = Sprite.Create(legsTexture, new Rect(0, 0, legsTexture.width, legsTexture.height), new Vector2(0.5f, 0.5f), back.sprite.pixelsPerUnit);
-		sprite.sortingLayerID = back.sortingLayerID;
-		sprite.sortingOrder = back.sortingOrder;
+		legsRenderer.sprite = Sprite.Create(legsTexture, new Rect(0, 0, legsTexture.width, legsTexture.height), new Vector2(0.5f, 0.5f), body.sprite.pixelsPerUnit);
+		legsRenderer.sortingLayerID = body.sortingLayerID;
+		legsRenderer.sortingOrder = body.sortingOrder;
 		return legsObj;
 	}
 }

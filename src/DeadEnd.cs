@@ -51,8 +51,8 @@ public class DeadEnd : SpecialCardBehaviour
         BoardManager board = Singleton<BoardManager>.Instance;
         // Counts walls on both sides, whatever placed them, so several such cards share the cap of
         // 4.
-        int waiting = board.CardsOnBoard.Count(c => c != null && c.Info.name == wall.name);
-        if (waiting >= MaxWalls) yield break;
+        int standing = board.CardsOnBoard.Count(c => c != null && c.Info.name == wall.name);
+        if (standing >= MaxWalls) yield break;
 
         var empty = board.GetSlots(PlayableCard.OpponentCard).Where(s => s.Card == null).ToList();
         if (empty.Count == 0) yield break;

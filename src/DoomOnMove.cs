@@ -50,13 +50,13 @@ namespace FTN
             List<PlayableCard> victims = new List<PlayableCard>();
             if (fromSlot.IsPlayerSlot == toSlot.IsPlayerSlot)
             {
-                List<CardSlot> amidships = Singleton<BoardManager>.Instance.GetSlots(!toSlot.IsPlayerSlot);
+                List<CardSlot> opposingSlots = Singleton<BoardManager>.Instance.GetSlots(!toSlot.IsPlayerSlot);
                 // Walks the lanes after the start up to and including the destination: a move from
                 // lane 1 to lane 3 gives i = 2, then i = 3.
                 int step = toSlot.Index > fromSlot.Index ? 1 : -1;
                 for (int i = fromSlot.Index + step; i != toSlot.Index + step; i += step)
                 {
-                    victims.Add(amidships[i].Card);
+                    victims.Add(opposingSlots[i].Card);
                 }
             }
             else

@@ -32,9 +32,9 @@ namespace FTN
             // below.
             draw.Deck.AddCard(Card.Info);
             // On the 3D table the visible pile grows by one card as well.
-            if (draw is CardDrawPiles3D deck)
+            if (draw is CardDrawPiles3D piles3D)
             {
-                deck.Pile.CreateCards(1, 15f);
+                piles3D.Pile.CreateCards(1, 15f);
             }
             yield return new WaitForSeconds(0.2f);
         }

@@ -62,10 +62,10 @@ internal static class FriendAppearance_WhiteText {
 		// Attack text that arrived dark blue is shown in bright blue, and health below the card's
 		// base health is shown in fuchsia. Everything else is white.
 		bool boostedAttack = renderInfo.attackTextColor == GameColors.Instance.darkBlue;
-		bool buffedHealth = renderInfo.health < renderInfo.baseInfo.Health;
+		bool loweredHealth = renderInfo.health < renderInfo.baseInfo.Health;
 		SetName.Invoke(__instance, new object[] { Color.white });
 		SetAttack.Invoke(__instance, new object[] { boostedAttack ? GameColors.Instance.brightBlue : Color.white });
-		SetHealth.Invoke(__instance, new object[] { buffedHealth ? GameColors.Instance.fuschia : Color.white });
+		SetHealth.Invoke(__instance, new object[] { loweredHealth ? GameColors.Instance.fuschia : Color.white });
 	}
 }
 

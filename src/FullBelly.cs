@@ -69,12 +69,12 @@ namespace FTN
             }
             fed = true;
             List<CardModificationInfo> mods = (List<CardModificationInfo>)storedTempMods.GetValue(snare);
-            int health = (int)storedDamage.GetValue(snare);
+            int damage = (int)storedDamage.GetValue(snare);
             int attack = swallowed.Attack;
-            // The value read into health is the damage the swallowed card had taken, so worth is
+            // storedDamage holds the damage the swallowed card had taken, so worth is
             // its base health minus that damage. For example, a 2/3 that took 1 damage and carries
             // a +1/+1 mod gives attack 3 and worth 3.
-            int worth = swallowed.Health - health;
+            int worth = swallowed.Health - damage;
             foreach (CardModificationInfo mod in mods)
             {
                 attack += mod.attackAdjustment;

@@ -99,16 +99,16 @@ namespace FTN
                         lit[i] = baked[i];
                     }
                 }
-                Texture2D front = new Texture2D(source.texture.width, source.texture.height, TextureFormat.RGBA32, false)
+                Texture2D emission = new Texture2D(source.texture.width, source.texture.height, TextureFormat.RGBA32, false)
                 {
                     filterMode = FilterMode.Point
                 };
-                front.SetPixels32(lit);
-                front.Apply();
+                emission.SetPixels32(lit);
+                emission.Apply();
                 // Sprite.pivot is measured in pixels, but Sprite.Create takes a fraction of the
                 // rect, hence the division: a pivot of 57,47 in a 114×94 rect becomes 0.5,0.5.
                 gemPortrait = Sprite.Create(source.texture, source.rect, new Vector2(source.pivot.x / source.rect.width, source.pivot.y / source.rect.height), source.pixelsPerUnit);
-                TextureHelper.RegisterEmissionForSprite(gemPortrait, TextureHelper.ConvertTexture(front));
+                TextureHelper.RegisterEmissionForSprite(gemPortrait, TextureHelper.ConvertTexture(emission));
             }
             card.RenderInfo.portraitOverride = on ? gemPortrait : null;
             card.RenderInfo.forceEmissivePortrait = on;

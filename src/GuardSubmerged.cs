@@ -40,7 +40,7 @@ public class GuardSubmerged : SpecialCardBehaviour
         // Empty slots and attacks between cards of the same side are never redirected.
         if (attacker == null || target == null || attacker.OpponentCard == target.OpponentCard)
             return null;
-        if (!target.FaceDown || !target.HasAbility((Ability)13))
+        if (!target.FaceDown || !target.HasAbility(Ability.Submerge))
             return null;  // only a submerged card
         if (attacker.HasAbility((Ability)19))
             return null;
@@ -53,11 +53,11 @@ public class GuardSubmerged : SpecialCardBehaviour
 
     // The guardian's face shows on the target while it takes the hit, then it answers with its own attack
     // and the target goes back under.
-    internal static IEnumerator Block(PlayableCard attacker, PlayableCard target, PlayableCard deepOne)
+    internal static IEnumerator Block(PlayableCard attacker, PlayableCard target, PlayableCard guardian)
     {
         Singleton<ViewManager>.Instance.SwitchToView((View)4, false, false);
 
-        target.RenderInfo.portraitOverride = deepOne.Info.portraitTex;
+        target.RenderInfo.portraitOverride = guardian.Info.portraitTex;
         // The target is flipped up only to show the guardian's portrait; its own stats are
         // untouched.
         target.SetFaceDown(false, false);
@@ -76,19 +76,19 @@ public class GuardSubmerged : SpecialCardBehaviour
         if (damage > 0)
         {
             Blocking = true;  // so Return Strike doesn't answer this blow
-            yield return deepOne.TakeDamage(damage, attacker);
+            yield return guardian.TakeDamage(damage, attacker);
             Blocking = false;
         }
         yield return new WaitForSeconds(0.2f);
 
         // then it strikes back
-        if (deepOne != null && !deepOne.Dead && deepOne.Attack > 0
+        if (guardian != null && !guardian.Dead && guardian.Attack > 0
             && attacker != null && !attacker.Dead && attacker.Slot != null && target != null && !target.Dead)
         {
             bool hit = false;
             target.Anim.PlayAttackAnimation(false, attacker.Slot, () => hit = true);
             yield return new WaitUntil(() => hit);
-            yield return attacker.TakeDamage(deepOne.Attack, deepOne);
+            yield return attacker.TakeDamage(guardian.Attack, guardian);
             yield return new WaitForSeconds(0.2f);
         }
 
@@ -111,11 +111,11 @@ internal static class GuardSubmerged_Block
     [HarmonyPrefix, HarmonyPriority(Priority.LowerThanNormal)]
     static bool Prefix(CardSlot attackingSlot, CardSlot opposingSlot, ref IEnumerator __result)
     {
-        PlayableCard deepOne = GuardSubmerged.Guardian(attackingSlot, opposingSlot);
-        if (deepOne == null)
+        PlayableCard guardian = GuardSubmerged.Guardian(attackingSlot, opposingSlot);
+        if (guardian == null)
             return true;
 
-        __result = GuardSubmerged.Block(attackingSlot.Card, opposingSlot.Card, deepOne);
+        __result = GuardSubmerged.Block(attackingSlot.Card, opposingSlot.Card, guardian);
         // Returning false skips the game's own slot attack; Block becomes its coroutine instead.
         return false;
     }

@@ -61,11 +61,11 @@ public class LightningBolt : SpecialCardBehaviour, IOnPostSingularSlotAttackSlot
 
         BoardManager board = Singleton<BoardManager>.Instance;
         List<PlayableCard> neighbours = new List<PlayableCard>();
-        foreach (bool clockwise in new[] { true, false })
+        foreach (bool left in new[] { true, false })
         {
             // Empty or missing adjacent slots are skipped, so a target at the edge has at most one
             // neighbour.
-            CardSlot adjacent = board.GetAdjacent(target.Slot, clockwise);
+            CardSlot adjacent = board.GetAdjacent(target.Slot, left);
             if (adjacent != null && adjacent.Card != null)
                 neighbours.Add(adjacent.Card);
         }

@@ -50,9 +50,9 @@ namespace FTN
 			// GetSlots with the negated OpponentCard flag selects this card's own side, so the
 			// risen card joins its side.
 			List<CardSlot> empty = Singleton<BoardManager>.Instance.GetSlots(!base.PlayableCard.OpponentCard).Where(s => s.Card == null).ToList();
-			CardInfo salt = Util.GetCard(Util.Prop(base.PlayableCard.Info, "LycanBiteOverride"));
-			if (empty.Count == 0 || salt == null) yield break;
-			yield return Singleton<BoardManager>.Instance.CreateCardInSlot(salt, empty[Random.Range(0, empty.Count)]);
+			CardInfo risen = Util.GetCard(Util.Prop(base.PlayableCard.Info, "LycanBiteOverride"));
+			if (empty.Count == 0 || risen == null) yield break;
+			yield return Singleton<BoardManager>.Instance.CreateCardInSlot(risen, empty[Random.Range(0, empty.Count)]);
 		}
 	}
 }

@@ -101,7 +101,7 @@ namespace FTN
 			CardInfo food = host == card1 ? card2 : card1;
 			if (!MergeWithAnyCard.Has(host) || !MergeWithAnyCard.CanFeed(host, food)) return true;
 
-			// Every merge already grafted on counts toward the house's limit
+			// Every merge already grafted on counts toward the host's limit
 			int grafted = host.Mods.Where(m => m != null && (m.fromDuplicateMerge || m.fromCardMerge)).Sum(m => m.abilities.Count);
 			// The food's stats are added in full; a 2/3 food gives +2 attack and +3 health.
 			CardModificationInfo mod = new CardModificationInfo() { fromDuplicateMerge = true, attackAdjustment = food.Attack, healthAdjustment = food.Health };

@@ -39,8 +39,8 @@ namespace FTN
 		}
 		public override IEnumerator OnDealDamage(int amount, PlayableCard target)
 		{
-			List<Ability> pick = Stealable(target);
-			Ability stolen = pick[Random.Range(0, pick.Count)];
+			List<Ability> options = Stealable(target);
+			Ability stolen = options[Random.Range(0, options.Count)];
 			loot.Add(stolen);
 			target.AddTemporaryMod(new CardModificationInfo() { negateAbilities = new List<Ability>() { stolen } });
 			base.PlayableCard.AddTemporaryMod(new CardModificationInfo(stolen));

@@ -23,14 +23,14 @@ public class SecondLifeBehaviour : SpecialCardBehaviour
 
     public override IEnumerator OnDie(bool wasSacrifice, PlayableCard killer)
     {
-        CardInfo cat = PlayableCard.Info;
-        CardInfo grin = Util.GetCard(Util.Prop(cat, "SecondLifeLeaveBehind"));
-        if (grin == null)
+        CardInfo info = PlayableCard.Info;
+        CardInfo into = Util.GetCard(Util.Prop(info, "SecondLifeLeaveBehind"));
+        if (into == null)
             yield break;
 
-        yield return Singleton<BoardManager>.Instance.CreateCardInSlot(grin, PlayableCard.Slot, 0.15f, true);
+        yield return Singleton<BoardManager>.Instance.CreateCardInSlot(into, PlayableCard.Slot, 0.15f, true);
         // The sound plays only after the replacement card is in place. It is skipped if that card
         // couldn't be found.
-        Util.PlaySound(cat, "FTN_SecondLifeSound");
+        Util.PlaySound(info, "FTN_SecondLifeSound");
     }
 }

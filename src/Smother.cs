@@ -56,7 +56,7 @@ public class Smother : AbilityBehaviour
     public override IEnumerator OnUpkeep(bool playerUpkeep)
     {
         BoardManager board = BoardManager.Instance;
-        List<CardSlot> open = board.GetSlots(Card.OpponentCard);
+        List<CardSlot> opposing = board.GetSlots(Card.OpponentCard);
         CardSlot picked = null;
 
         if (Card.OpponentCard)
@@ -64,10 +64,10 @@ public class Smother : AbilityBehaviour
             // The opponent picks the occupied slot whose card hits hardest, taking the first in
             // slot order on a tie (attacks 1, 3, 3 give the first 3). With no cards there, it
             // keeps its last slot, or on first use a random one.
-            List<CardSlot> occupied = open.FindAll(slot => slot.Card != null);
+            List<CardSlot> occupied = opposing.FindAll(slot => slot.Card != null);
             picked = occupied.Count > 0
-                ? occupied.OrderByDescending(slot => (int)slot.Card.Attack).First()
-                : (Fog.TryGetValue(this, out CardSlot last) ? last : open[UnityEngine.Random.Range(0, open.Count)]);
+                ? occupied.OrderByDescending(slot => slot.Card.Attack).First()
+                : (Fog.TryGetValue(this, out CardSlot last) ? last : opposing[UnityEngine.Random.Range(0, opposing.Count)]);
         }
         else
         {
@@ -77,7 +77,7 @@ public class Smother : AbilityBehaviour
             controller.LockState = ViewLockState.Unlocked;
             // All slots are clickable but only opposing ones are valid, and clicking another
             // shakes this card. With no choice made, picked stays null and the method stops below.
-            yield return board.ChooseTarget(board.AllSlotsCopy, open, s => picked = s, s => Card.Anim.StrongNegationEffect(),
+            yield return board.ChooseTarget(board.AllSlotsCopy, opposing, s => picked = s, s => Card.Anim.StrongNegationEffect(),
                 s => { }, () => false, CursorType.Target);
             controller.SwitchToControlMode(board.DefaultViewMode);
             controller.LockState = ViewLockState.Locked;

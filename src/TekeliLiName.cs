@@ -30,7 +30,7 @@ public class TekeliLiName : LiveRenderCard {
 	/// All three timers start at zero, so the first qualifying update both rolls and redraws.
 	/// </summary>
 	private float nextRoll;
-	private float crying;
+	private float cryUntil;
 	private float nextRedraw;
 	private string shownName;
 
@@ -56,11 +56,11 @@ public class TekeliLiName : LiveRenderCard {
 			nextRoll = Time.time + RollInterval;
 			// For example, a roll of 0.1 at time 10 shows the cry until 10.8, which covers about
 			// eleven redraws.
-			if (UnityEngine.Random.value < Chance) crying = Time.time + Duration;
+			if (UnityEngine.Random.value < Chance) cryUntil = Time.time + Duration;
 		}
 		if (Time.time < nextRedraw) return;
 		nextRedraw = Time.time + RedrawInterval;
-		string name = Time.time < crying ? Cry : Card.Info.DisplayedNameLocalized;
+		string name = Time.time < cryUntil ? Cry : Card.Info.DisplayedNameLocalized;
 		shownName = WrithingText.Corrupt(name, Corruption);
 		// Remembered in upper case.
 		Unknowable_CardName.Remember(Localization.ToUpper(shownName));

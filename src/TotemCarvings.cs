@@ -178,11 +178,11 @@ internal static class TotemCarvings
     /// </summary>
     private static string Name(Tribe tribe)
     {
-        string localising;
+        string key;
         string guid;
-        if (!GuidManager.TryGetGuidAndKeyEnumValue(tribe, out guid, out localising))
+        if (!GuidManager.TryGetGuidAndKeyEnumValue(tribe, out guid, out key))
             return tribe.ToString();
-        return localising;
+        return key;
     }
 
     // The mod's own totemic sigil's tribe icons are the ones that exist; anything without one is the gray "?".

@@ -21,8 +21,7 @@ namespace FTN
 
         public static void Init()
         {
-            var info = SpecialTriggeredAbilityManager.Add("FTN", "UnfairHand", typeof(UnfairHand));
-            ability = info.Id;
+            ability = SpecialTriggeredAbilityManager.Add("FTN", "UnfairHand", typeof(UnfairHand)).Id;
         }
 
         internal static int ExtraCards()
@@ -60,9 +59,9 @@ namespace FTN
                 var hand = Singleton<PlayerHand>.Instance.CardsInHand.Select(c => c.Info).ToList();
                 // Candidates must cost something, lack SatisfiesRingTrial and pass the turn-two
                 // check. If none qualify, the whole deck is the pool.
-                var top = deck.Cards.Where(c => c.CostTier > 0 && !c.HasTrait(Trait.SatisfiesRingTrial)
+                var candidates = deck.Cards.Where(c => c.CostTier > 0 && !c.HasTrait(Trait.SatisfiesRingTrial)
                     && (bool)Playable.Invoke(deck, new object[] { c, hand })).ToList();
-                var pool = top.Count > 0 ? top : deck.Cards;
+                var pool = candidates.Count > 0 ? candidates : deck.Cards;
                 // The seed is offset by 31 plus the loop index, so with two extras the offsets are
                 // 31 and 32 and the picks can differ.
                 CardInfo pick = pool[SeededRandom.Range(0, pool.Count,

@@ -3,7 +3,7 @@ using DiskCardGame;
 using InscryptionAPI.Card;
 using Xunit;
 
-// Issue 6: each sigil from the start, on the stand-in board, fired as the game fires it.
+// Each sigil from the start, on the stand-in board, fired as the game fires it.
 public class SigilTests
 {
     static TurnManager Turns => Singleton<TurnManager>.Instance;
