@@ -38,7 +38,7 @@ internal static class Boggart {
 		info.SetCardComplexity(CardComplexity.Simple);
 		info.AddMetaCategories(CardMetaCategory.Rare);
 		// Combines a built-in tribe with one looked up by name through CardTools.
-		info.AddTribes(Tribe.Squirrel, CardTools.SigilariumTribe("Rodent"));
+		info.AddTribes(Tribe.Squirrel, CardTools.NevernamedsTribe("Rodent"));
 		info.AddAbilities(Flitting.ability);
 		info.AddSpecialAbilities(ShareWithSquirrels.ability);
 		// Both the red emission and LimeEmission are applied along with the disguise.

@@ -1,5 +1,5 @@
 /*
- * Registers Byakko as a 0/5 card costing 2 blood. It has the Sigilarium "Abstain" sigil, the mod's
+ * Registers Byakko as a 0/5 card costing 2 blood. It has the NevernamedsSigils "Abstain" sigil, the mod's
  * ChiGatherer special ability, the mergeable appearance, and a portrait with emission art.
  */
 using DiskCardGame;

@@ -1,7 +1,7 @@
 /*
  * Shared helpers for the card classes. New creates a card with the "FTN" prefix in the Nature
  * temple, and Art loads embedded textures as point-filtered portraits. The remaining methods turn
- * names into enum values through GuidManager, keyed either by the Sigilarium plugin GUID or by
+ * names into enum values through GuidManager, keyed either by the NevernamedsSigils plugin GUID or by
  * "FTN".
  */
 using DiskCardGame;
@@ -13,7 +13,7 @@ namespace FTN
 {
     internal static class CardTools
     {
-        private const string Sigilarium = "nevernamed.inscryption.sigils";
+        private const string NevernamedsSigilsGuid = "nevernamed.inscryption.sigils";
 
         internal static CardInfo New(string name, string displayedName, int attack, int health, string description = null)
         {
@@ -36,31 +36,31 @@ namespace FTN
 
         /// <summary>
         /// GuidManager maps a plugin GUID and a name to an enum value, so a sigil from the
-        /// Sigilarium plugin is referenced by its rulebook name rather than by a number.
+        /// NevernamedsSigils plugin is referenced by its rulebook name rather than by a number.
         /// </summary>
         internal static Ability Sigil(string rulebookName)
         {
-            return GuidManager.GetEnumValue<Ability>(Sigilarium, rulebookName);
+            return GuidManager.GetEnumValue<Ability>(NevernamedsSigilsGuid, rulebookName);
         }
 
-        internal static Tribe SigilariumTribe(string name)
+        internal static Tribe NevernamedsTribe(string name)
         {
-            return GuidManager.GetEnumValue<Tribe>(Sigilarium, name);
+            return GuidManager.GetEnumValue<Tribe>(NevernamedsSigilsGuid, name);
         }
 
-        internal static SpecialTriggeredAbility SigilariumSpecial(string name)
+        internal static SpecialTriggeredAbility NevernamedsSpecial(string name)
         {
-            return GuidManager.GetEnumValue<SpecialTriggeredAbility>(Sigilarium, name);
+            return GuidManager.GetEnumValue<SpecialTriggeredAbility>(NevernamedsSigilsGuid, name);
         }
 
-        internal static SpecialStatIcon SigilariumStatIcon(string name)
+        internal static SpecialStatIcon NevernamedsStatIcon(string name)
         {
-            return GuidManager.GetEnumValue<SpecialStatIcon>(Sigilarium, name);
+            return GuidManager.GetEnumValue<SpecialStatIcon>(NevernamedsSigilsGuid, name);
         }
 
-        internal static CardAppearanceBehaviour.Appearance SigilariumAppearance(string name)
+        internal static CardAppearanceBehaviour.Appearance NevernamedsAppearance(string name)
         {
-            return GuidManager.GetEnumValue<CardAppearanceBehaviour.Appearance>(Sigilarium, name);
+            return GuidManager.GetEnumValue<CardAppearanceBehaviour.Appearance>(NevernamedsSigilsGuid, name);
         }
 
         /// <summary>

@@ -1,5 +1,5 @@
 /*
- * Registers a rare 1/2 Cheshire costing 4 bones, with the Sigilarium Reroute and Afterlife sigils
+ * Registers a rare 1/2 Cheshire costing 4 bones, with the NevernamedsSigils Reroute and Afterlife sigils
  * and portrait plus emission art.
  */
 using DiskCardGame;

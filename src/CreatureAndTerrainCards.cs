@@ -91,7 +91,7 @@ namespace FTN
             card.AddSpecialAbilities(ReleaseTenants.ability);
             // The appearance is looked up by the name "RareTerrainBackground" through CardTools
             // instead of coming from the game's appearance enum.
-            card.AddAppearances(CardTools.SigilariumAppearance("RareTerrainBackground"));
+            card.AddAppearances(CardTools.NevernamedsAppearance("RareTerrainBackground"));
 
             // Holds the internal name of the Wickerthings card defined below, so the two strings
             // have to stay identical.
@@ -197,7 +197,7 @@ namespace FTN
             card.SetCardComplexity(CardComplexity.Vanilla);
             card.AddTraits(Trait.Terrain);
             card.AddAbilities(Ability.DrawRandomCardOnDeath,CardTools.Sigil("Doomed"));
-            card.AddAppearances(CardTools.SigilariumAppearance("RareTerrainBackground"));
+            card.AddAppearances(CardTools.NevernamedsAppearance("RareTerrainBackground"));
             // The value "3" is stored as a string next to the "Doomed" sigil added above.
             card.SetExtendedProperty("CustomDoomedDuration", "3");
             CardTools.Art(card, "Wall.png");
@@ -228,7 +228,7 @@ namespace FTN
             // The Stalking Horse's tenants property refers to this card by its internal name,
             // "FTN_Wickerthings".
             card.AddAbilities(CardTools.Sigil("Entangle"));
-            card.AddAppearances(CardTools.SigilariumAppearance("RareTerrainBackground"));
+            card.AddAppearances(CardTools.NevernamedsAppearance("RareTerrainBackground"));
             CardTools.Art(card, "Wickerthings.png", "Wickerthings_e.png");
         }
     }

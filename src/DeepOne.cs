@@ -1,6 +1,6 @@
 /*
  * Registers a rare 1/4 Deep One costing 2 blood. It combines the base game's Submerge sigil, the
- * Sigilarium "Return Strike" sigil and the mod's GuardSubmerged special ability.
+ * NevernamedsSigils "Return Strike" sigil and the mod's GuardSubmerged special ability.
  */
 using DiskCardGame;
 using InscryptionAPI.Card;

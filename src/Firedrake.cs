@@ -1,5 +1,5 @@
 /*
- * Registers a rare 0/5 Insect with the Sigilarium Burning, Fire Resistant and Firepower parts,
+ * Registers a rare 0/5 Insect with the NevernamedsSigils Burning, Fire Resistant and Firepower parts,
  * plus the mod's IgniteOpponents ability.
  */
 using DiskCardGame;
@@ -17,8 +17,8 @@ namespace FTN
             card.AddMetaCategories(CardMetaCategory.Rare);
             card.AddTribes(Tribe.Insect);
             card.AddAbilities(CardTools.Sigil("Burning"), CardTools.Sigil("Fire Resistant"));
-            card.AddSpecialAbilities(CardTools.SigilariumSpecial("Firepower"), IgniteOpponents.ability);
-            card.SetStatIcon(CardTools.SigilariumStatIcon("Firepower"));
+            card.AddSpecialAbilities(CardTools.NevernamedsSpecial("Firepower"), IgniteOpponents.ability);
+            card.SetStatIcon(CardTools.NevernamedsStatIcon("Firepower"));
             card.AddAppearances(FiredrakeAppearance.appearance, CardAppearanceBehaviour.Appearance.DynamicPortrait);
             // The portrait file is Empty.png; Firedrake_e.png supplies the emission, and the next
             // line adds a decal.

@@ -13,7 +13,7 @@ internal static class Gargoyle
 {
 	/// <summary>
 	/// Sigils and the background are looked up by name strings through CardTools.Sigil and
-	/// SigilariumAppearance. A misspelled name is therefore not caught when the code compiles, as a
+	/// NevernamedsAppearance. A misspelled name is therefore not caught when the code compiles, as a
 	/// misspelled enum value would be.
 	/// </summary>
 	internal static void Init()
@@ -33,7 +33,7 @@ internal static class Gargoyle
 		//Shookt all day
 		cardInfo.AddSpecialAbilities(Stoneborne.ability);
 		//Sets the appearance of the card, and their default class
-		cardInfo.AddAppearances(CardTools.SigilariumAppearance("RareTerrainBackground"));
+		cardInfo.AddAppearances(CardTools.NevernamedsAppearance("RareTerrainBackground"));
 		//Optional extra card properties you can add to the card follow, CardExtentsion contains a list of everything that can be added.
 		cardInfo.SetExtendedProperty("StoneborneFromGoldNugget", "FTN_GargoyleGold");
 		//Adds the art of the card, make sure they are both either .png or .gif

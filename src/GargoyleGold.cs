@@ -27,7 +27,7 @@ internal static class GargoyleGold
 		//Sets the sigils (and special sigils) of the card		
 		cardInfo.AddAbilities(Ability.BoneDigger, CardTools.Sigil("Valuable"));
 		//Sets the appearance of the card, and their default class
-		cardInfo.AddAppearances(CardTools.SigilariumAppearance("RareTerrainBackground"), CardAppearanceBehaviour.Appearance.GoldEmission);
+		cardInfo.AddAppearances(CardTools.NevernamedsAppearance("RareTerrainBackground"), CardAppearanceBehaviour.Appearance.GoldEmission);
 		//Adds the art of the card, make sure they are both either .png or .gif
 		CardTools.Art(cardInfo, "Gargoyle.png", "Gargoyle_e.png");
 	}

@@ -12,7 +12,7 @@ namespace FTN;
 internal static class GiantSpaceClam
 {
 	/// <summary>
-	/// The tribe comes from a SigilariumTribe name lookup rather than the built-in Tribe enum that
+	/// The tribe comes from a NevernamedsTribe name lookup rather than the built-in Tribe enum that
 	/// Harpie and Karkas use. It therefore depends on the string "Crustacean" resolving, and
 	/// nothing checks that when the code compiles.
 	/// </summary>
@@ -27,7 +27,7 @@ internal static class GiantSpaceClam
 		//Sets the cards metacategories, basically what game mode it can show up in. GBC for Curio cards, RFG for Rare Form
 		cardInfo.AddMetaCategories(CardMetaCategory.Rare);
 		//Sets the tribes, if any, the card is. Should be either empty, or contain only one or two tribes.
-		cardInfo.AddTribes(CardTools.SigilariumTribe("Crustacean"));
+		cardInfo.AddTribes(CardTools.NevernamedsTribe("Crustacean"));
 		//Sets the sigils (and special sigils) of the card
 		cardInfo.AddAbilities(Ability.SplitStrike);
 		//Drop them dayumn, pearls!

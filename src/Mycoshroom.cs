@@ -1,6 +1,6 @@
 /*
  * Builds FTN_Mycoshroom, a 0/1 Hefty card with no cost or meta category, carrying the Mycology and
- * Doomed sigils by name on the Sigilarium rare terrain background.
+ * Doomed sigils by name on the NevernamedsSigils rare terrain background.
  */
 using DiskCardGame;
 using InscryptionAPI.Card;
@@ -23,7 +23,7 @@ internal static class Mycoshroom
 		//Sets the sigils (and special sigils) of the card		
 		cardInfo.AddAbilities(CardTools.Sigil("Mycology"), CardTools.Sigil("Doomed"));
 		//Sets the appearance of the card, and their default class
-		cardInfo.AddAppearances(CardTools.SigilariumAppearance("RareTerrainBackground"));
+		cardInfo.AddAppearances(CardTools.NevernamedsAppearance("RareTerrainBackground"));
 		//Adds the art of the card, make sure they are both either .png or .gif
 		CardTools.Art(cardInfo, "Mycoshroom.png", "Mycoshroom_e.png");
 	}

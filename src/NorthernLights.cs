@@ -19,7 +19,7 @@ internal static class NorthernLights
 		//Weird
 		cardInfo.AddSpecialAbilities(ShiftOnDraw.ability);
 		//Sets the appearance of the card, and their default class
-		cardInfo.AddAppearances(CardAppearanceBehaviour.Appearance.RareCardBackground, CardTools.SigilariumAppearance("HiddenStats"));
+		cardInfo.AddAppearances(CardAppearanceBehaviour.Appearance.RareCardBackground, CardTools.NevernamedsAppearance("HiddenStats"));
 		//Optional extra card properties you can add to the card follow, CardExtentsion contains a list of everything that can be added.
 		cardInfo.SetExtendedProperty("PreventPlay", "true");
 		cardInfo.SetExtendedProperty("BannedFromCampfire", "true");

@@ -1,5 +1,5 @@
 /*
- * Builds the rare Raiju, a 1/3 with SetCost(3, 0, 0) in the Sigilarium Rodent tribe, with the
+ * Builds the rare Raiju, a 1/3 with SetCost(3, 0, 0) in the NevernamedsSigils Rodent tribe, with the
  * Trophy Hunter sigil fetched by name and the LightningBolt special ability.
  */
 using DiskCardGame;
@@ -10,7 +10,7 @@ namespace FTN;
 internal static class Raiju
 {
 	/// <summary>
-	/// The tribe comes from SigilariumTribe by name, as with the Giant Space Clam's Crustacean,
+	/// The tribe comes from NevernamedsTribe by name, as with the Giant Space Clam's Crustacean,
 	/// rather than from the built-in Tribe enum. A misspelled name is not caught when the code
 	/// compiles.
 	/// </summary>
@@ -25,7 +25,7 @@ internal static class Raiju
 		//Sets the cards metacategories, basically what game mode it can show up in. GBC for Curio cards, RFG for Rare Form
 		cardInfo.AddMetaCategories(CardMetaCategory.Rare);
 		//Sets the tribes, if any, the card is. Should be either empty, or contain only one or two tribes.
-		cardInfo.AddTribes(CardTools.SigilariumTribe("Rodent"));
+		cardInfo.AddTribes(CardTools.NevernamedsTribe("Rodent"));
 		//Sets the sigils (and special sigils) of the card
 		cardInfo.AddAbilities(CardTools.Sigil("Trophy Hunter"));
 		cardInfo.AddSpecialAbilities(LightningBolt.ability);
